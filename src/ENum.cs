@@ -145,3 +145,63 @@ public enum UmengEvent
 
 
 }
+
+/// <summary>
+/// The 26 letters, A = 0 .. Z = 25: the value indexes the letter table and the letter positions.
+/// </summary>
+public enum ELETTER
+{
+    A, B, C, D, E, F, G, H, I, J, K, L, M,
+    N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+}
+
+/// <summary>
+/// Chapter1 = 0 .. Chapter4 = 3; the step scenes load from "gameobject/chapter" + (value + 1).
+/// </summary>
+public enum ECHAPTER
+{
+    Chapter1,
+    Chapter2,
+    Chapter3,
+    Chapter4,
+}
+
+/// <summary>
+/// The three steps of a letter, in play order. Good is the identify step's result (Good after
+/// the first step, Great after the second).
+/// </summary>
+public enum EGAMESTEP
+{
+    Identify,
+    Play,
+    Practice,
+    Good = Identify,
+}
+
+/// <summary>
+/// 帧动画类型. Idle and IDLE are one animation.
+/// </summary>
+public enum ANIMATIONTYPE : ushort
+{
+    Idle,
+    IDLE = Idle,
+    Attack,
+    SHIJIAN,
+    FENGJINGTU,
+    USTATE_SOQI,
+    STANDBY,
+    RIGHT,
+    JUMPDOWN,
+    QIE,
+    STOP,
+}
+
+/// <summary>
+/// 角色走动方式: Normal walks once, Yoyo walks back again, Reverse walks back facing the other way.
+/// </summary>
+public enum AnimType
+{
+    Normal,
+    Yoyo,
+    Reverse,
+}

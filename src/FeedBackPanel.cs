@@ -159,8 +159,8 @@ public class FeedBackPanel : SettingChildPanelBase
                             "\n\r操作系统：" + DeviceManager.Instance.CurrentDevice.OSVersion +
                             "\n\rapp版本号：" + GetAppVersion();
 
-            _mailClient = new SmtpClient("smtp.exmail.qq.com");
-            _mailClient.Port = 25;
+            _mailClient = new SmtpClient(ConfigManager.Instance.MailServer);
+            _mailClient.Port = ConfigManager.Instance.MailPort;
             _mailClient.EnableSsl = true;
             _mailClient.UseDefaultCredentials = false;
             _mailClient.Timeout = 1;
@@ -189,10 +189,8 @@ public class FeedBackPanel : SettingChildPanelBase
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
 
-            _mailClient.SendAsync(mail, "sender@feedback.example");
-            // The handler is added after SendAsync is called, so it relies on the send not
-            // completing before this line runs.
             _mailClient.SendCompleted += new SendCompletedEventHandler(SendCompletedCallback);
+            _mailClient.SendAsync(mail, "sender@feedback.example");
         }
     }
 

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Core;
-using Network.Utils;
-using UI.Alert;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;

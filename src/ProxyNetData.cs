@@ -48,7 +48,7 @@ public class ProxyNetData : ProxyBase
 
     private const string DailySaveKey = "proxyNetworkDailyUpdate";
 
-    const string YizheHuoDongURL = "http://promo.example/app/6yuecode/api/ajax.php?ac=getcakecode";
+    static string YizheHuoDongURL { get { return ConfigManager.Instance.YizheHuoDongURL; } }
 
     public ProxyNetData() : base(EPROXYTYPE.ProxyNetData)
     {

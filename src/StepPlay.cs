@@ -22,12 +22,12 @@ public class StepPlay : MonoBehaviour
 
     void Awake()
     {
-        BroadcastManager.AddListener(BroadCastId.StepPlay_Init, Init);
+        BroadcastManager.AddListener<ESHOWTYPE>(BroadCastId.StepPlay_Init, Init);
         BroadcastManager.AddListener(BroadCastId.StepPlay_OpenGuid, OpenGuide);
     }
     private void OnDestroy()
     {
-        BroadcastManager.RemoveListener(BroadCastId.StepPlay_Init, Init);
+        BroadcastManager.RemoveListener<ESHOWTYPE>(BroadCastId.StepPlay_Init, Init);
         BroadcastManager.RemoveListener(BroadCastId.StepPlay_OpenGuid, OpenGuide);
     }
     public void Init(ESHOWTYPE eSHOWTYPE)

@@ -37,7 +37,7 @@ public class UIAnimaCity : UIBase
 
 	public override void OnPause()
 	{
-		base.OnResume ();
+		base.OnPause ();
 	}
 
     public override void OnBackPressed()

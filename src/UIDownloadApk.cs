@@ -55,7 +55,7 @@ public class UIDownloadApk : UIBase
 
     public override void OnStop()
     {
-        base.OnPause();
+        base.OnStop();
         BroadcastManager.RemoveListener<ENETWORKTYPE, ENETWORKTYPE>((ushort)ENETWORKMESSAGE.StateChanged, NetworkStageChanged);
     }
 

@@ -274,9 +274,7 @@ public class UILevelSelete : UIBase
             nextindex = nextindex - Chapters.Length;
         }
 
-        // Runs before the target is moved to the centre, so its old position serves as the base.
-        // This is not always two steps right of centre.
-        Chapters[nextindex].localPosition = Chapters[index].localPosition + _dirX * 2;
+        Chapters[nextindex].localPosition = _centerPos.localPosition + _dirX * 2;
 
         Chapters[index].localPosition = _centerPos.localPosition;
 

@@ -193,8 +193,7 @@ public class UISetting : UIBase {
     }
     
     private void UpdateCode() {
-        // Only ShareData is checked, yet AboutusInfo is what gets used.
-        if (ProxyNetData.Instance.ShareData != null) {
+        if (ProxyNetData.Instance.AboutusInfo != null) {
             var info = ProxyNetData.Instance.AboutusInfo;
             if (!string.IsNullOrEmpty(info.DownLoadQRURL)) {
                 info.GetPic(info.DownLoadQRURL, GetDownLoadQRPic);

@@ -1,0 +1,93 @@
+// The start: does Unity's part for the game's scripts. It sets the screen and the save folder,
+// creates the boot object with GameManager, runs frames at 60 per second of virtual time and
+// takes typed commands from its standard input (see README.md). Log lines print as they happen.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityFramework;
+
+static class Program
+{
+	static void Main(string[] args)
+	{
+		string save = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "save");
+		Host.Init(Path.GetFullPath(save));
+		new GameObject("GameManager").AddComponent<GameManager>();
+		Host.Step();
+
+		string line;
+		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] a = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+			if (a.Length == 0) continue;
+			try
+			{
+				if (!Run(a)) break;
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("! " + e);
+			}
+		}
+	}
+
+	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+	static GameObject Named(string name) => Host.FindActive(name) ?? throw new ArgumentException("no active object " + name);
+
+	static bool Run(string[] a)
+	{
+		switch (a[0])
+		{
+			case "wait": Host.Wait(F(a[1])); break;
+			case "click": Host.Click(Named(a[1])); break;
+			case "type": Host.Type(Named(a[1]), a.Length > 2 ? string.Join(" ", a.Skip(2)) : ""); break;
+			case "drag": Host.Drag(Named(a[1]), F(a[2]), F(a[3])); break;
+			case "tap": Host.Tap(F(a[1]), F(a[2])); break;
+			case "back": Host.Back(); break;
+			case "send": Host.Send(a[1], a[2], a.Length > 3 ? a[3] : null); break;
+			case "network":
+				Host.InternetReachability = a[1] == "none" ? NetworkReachability.NotReachable
+					: a[1] == "mobile" ? NetworkReachability.ReachableViaCarrierDataNetwork
+					: NetworkReachability.ReachableViaLocalAreaNetwork;
+				Host.Step();
+				break;
+			case "ui": Console.Write(Describe()); break;
+			case "quit": return false;
+			default: Console.WriteLine("? commands: wait S, click NAME, type NAME TEXT, drag NAME DX DY, tap X Y, back, send OBJECT METHOD ARG, network none|wifi|mobile, ui, quit"); break;
+		}
+		return true;
+	}
+
+	// The open screens, bottom to top, and under each the active objects with their texts.
+	static string Describe()
+	{
+		var sb = new StringBuilder();
+		foreach (UIBase ui in UIManager.Instance.OpenedUIs)
+		{
+			sb.Append("screen ").AppendLine(ui.GetType().Name);
+			Walk(ui.transform, 1, sb);
+		}
+		return sb.ToString();
+	}
+
+	static void Walk(Transform t, int depth, StringBuilder sb)
+	{
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Transform c = t.GetChild(i);
+			if (!c.gameObject.activeSelf) continue;
+			Text text = c.GetComponent<Text>();
+			string kind = c.GetComponent<Button>() != null ? " [button]" : c.GetComponent<Toggle>() != null ? " [toggle]"
+				: c.GetComponent<InputField>() != null ? " [input]" : "";
+			sb.Append(' ', depth * 2).Append(c.name).Append(kind);
+			if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text).Append('"');
+			sb.AppendLine();
+			Walk(c, depth + 1, sb);
+		}
+	}
+}

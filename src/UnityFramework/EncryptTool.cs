@@ -1,0 +1,39 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+/// <summary>
+/// Uses nothing of the engine, so the content server stand-in can compile this file too.
+/// </summary>
+public static class EncryptTool
+{
+    /// <summary>
+    /// Salt of the promotion-code token: MD5(device id + time stamp + salt).
+    /// </summary>
+    public const string YiZheMD5Str = "abc-letters-zcode-2017";
+
+    /// <summary>
+    /// MD5 of the UTF-8 bytes, as 32 lower-case hex digits.
+    /// </summary>
+    public static string GetMD5String(string str)
+    {
+        using (MD5 md5 = MD5.Create())
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(str)))
+                sb.Append(b.ToString("x2"));
+            return sb.ToString();
+        }
+    }
+}
+
+public static class OtherTool
+{
+    /// <summary>
+    /// Seconds since 1970-01-01 UTC.
+    /// </summary>
+    public static string GetTimeStamp()
+    {
+        return DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+    }
+}

@@ -1,0 +1,338 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityFramework;
+using Xunit;
+
+/// <summary>
+/// The jobs of the network, device bridge and settings issue, run through the game with the content
+/// server stand-in; the device bridge's calls are read from the log it writes.
+/// </summary>
+public sealed class NetworkJobsTests : IDisposable
+{
+	readonly TextWriter _console = Console.Out;
+	readonly StringWriter _log = new StringWriter();
+
+	public NetworkJobsTests()
+	{
+		Console.SetOut(TextWriter.Synchronized(_log));
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(_console);
+	}
+
+	string Log => _log.ToString();
+
+	static string Today => DateTime.Now.ToShortDateString();
+
+	/// <summary>Boots to the main menu: the feature tip seen, the update and the pop-up ad already
+	/// shown enough today.</summary>
+	static TestGame BootToMenu(bool server = true)
+	{
+		TestGame game = TestGame.Boot(server, beforeStart: g =>
+		{
+			PlayerPrefs.SetString("Knowledge", "1");
+			PlayerPrefs.SetInt("showDownLoadTimesKey" + Today, 3);
+			PlayerPrefs.SetInt("tipAdShowTimesKey" + Today, 99);
+		});
+		Assert.True(game.WaitUntil(() => game.Top is UIMainMenu, 20));
+		return game;
+	}
+
+	static string TextIn(TestGame game, string parent, string child)
+	{
+		return game.Find(parent).transform.Find(child).GetComponent<Text>().text;
+	}
+
+	static int ActiveChildren(TestGame game, string name)
+	{
+		Transform t = game.Find(name).transform;
+		return Enumerable.Range(0, t.childCount).Count(i => t.GetChild(i).gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ServerDataIsDecodedAndItsPicturesCachedAndReadBack()
+	{
+		using TestGame game = BootToMenu();
+		ProxyNetData data = ProxyNetData.Instance;
+		Assert.Equal("字母卡片上新", data.StartAd.Title);
+		Assert.Equal(2, data.DiscoveryAd.Count);
+		Assert.Equal("怎样陪孩子认字母", data.DiscoveryNew[0].Title);
+		Assert.Equal(4, data.DiscoveryHot.Count);
+		Assert.Equal(new[] { 6, 2 }, new[] { data.DiscoveryValue[0].Count, data.DiscoveryValue[1].Count });
+		Assert.Equal("英语字母乐学", data.ShareData.Title);
+		Assert.Equal(3, data.PopAdInfo.number);
+		Assert.Equal("1.1.0", data.verUpInfo.Version);
+		Assert.False(data.verUpInfo.Force);
+		Assert.EndsWith("/files/aboutus.png", data.AboutusInfo.Page1ImageUrl);
+		Assert.Equal(NETWORKSTATE.Hot, data.appRecommend.apps[1].state);
+		Assert.True(data.navigation.DiscoveryShow && data.navigation.AnimCityShow && data.navigation.MoreAppShow);
+
+		Assert.True(File.Exists(data.ShareData.ImagePath()));
+		Texture2D read = null;
+		data.ShareData.GetPic(t => read = t);
+		Assert.True(read != null && read.width > 0);
+	}
+
+	[Fact]
+	public void MainMenuNavigationButtonsFollowTheSwitches()
+	{
+		using TestGame game = BootToMenu();
+		Assert.NotNull(Host.FindActive("BtnNews"));
+		Assert.NotNull(Host.FindActive("BtnMoreApp"));
+
+		ProxyNetData.Instance.navigation = new Navigation { AnimCityShow = true, DiscoveryShow = false, MoreAppShow = false };
+		UIMainMenu menu = game.Screen<UIMainMenu>();
+		menu.StartCoroutine(menu.InitMainMenuNav());
+		game.Wait(0.1f);
+		Assert.NotNull(Host.FindActive("BtnAnimaCity"));
+		Assert.Null(Host.FindActive("BtnNews"));
+		Assert.Null(Host.FindActive("BtnMoreApp"));
+	}
+
+	[Fact]
+	public void NewsShowsAdNewAndHotLoadsMorePagesAndOpensLinks()
+	{
+		using TestGame game = BootToMenu();
+		game.Click("BtnNews", 2);
+		Assert.NotNull(game.Screen<UIDiscovery>());
+		Assert.Contains(TextIn(game, "AdItem", "title"), ProxyNetData.Instance.DiscoveryAd.Select(a => a.Title));
+		Assert.Equal("怎样陪孩子认字母", TextIn(game, "NewsItem1", "title"));
+		Assert.Equal("字母描红小技巧", TextIn(game, "HotItem1", "title"));
+		Assert.Equal(6, ActiveChildren(game, "Grid"));
+
+		game.Drag("ScrollView", 0, 5000);
+		Assert.True(game.WaitUntil(() => ActiveChildren(game, "Grid") == 8));
+
+		game.Click("NewsItem1");
+		Assert.Contains("ShowWebView(http://127.0.0.1:18090/page/news1, 怎样陪孩子认字母)", Log);
+	}
+
+	[Fact]
+	public void AnimalCityOpensItsPageAndClosesWhenTheWebViewCloses()
+	{
+		using TestGame game = BootToMenu();
+		game.Click("BtnAnimaCity");
+		Assert.NotNull(game.Screen<UIAnimaCity>());
+		Assert.Contains("ShowWebView(http://m.lorsalin.com, 动画城)", Log);
+
+		Host.Send("DeviceEventHandle", "OnWebViewClosed", "");
+		game.Wait(1);
+		Assert.Null(game.Screen<UIAnimaCity>());
+	}
+
+	[Fact]
+	public void MoreAppsListsTheRecommendedAppsInBothLayouts()
+	{
+		using TestGame game = BootToMenu();
+		game.Click("BtnMoreApp");
+		Assert.Null(Host.FindActive("Content1"));
+		Assert.Equal(5, ActiveChildren(game, "Content2"));
+		Assert.Equal("更多好玩的学习应用", game.Text("MoreAppTitle"));
+		game.Click("BtnMoreAppClose");
+		Assert.Null(game.Screen<UIMoreApp>());
+
+		ProxyNetData.Instance.appRecommend.apps.RemoveRange(3, 2);
+		game.Click("BtnMoreApp");
+		Assert.Null(Host.FindActive("Content2"));
+		Assert.Equal(3, ActiveChildren(game, "Content1"));
+	}
+
+	[Fact]
+	public void PopUpAdShowsTheFeatureTipOnceThenThePictureWithinItsDailyNumber()
+	{
+		using TestGame game = TestGame.Boot(server: true, beforeStart: g => PlayerPrefs.SetInt("showDownLoadTimesKey" + Today, 3));
+		Assert.True(game.WaitUntil(() => game.Screen<UITipAd>() != null, 20));
+		Assert.NotNull(Host.FindActive("CharacteristicRoot"));
+		game.Click("BtnCloseFeatureTip");
+		Assert.Null(game.Screen<UITipAd>());
+
+		for (int shown = 0; shown < ProxyNetData.Instance.PopAdInfo.number; shown++)
+		{
+			UIManager.Instance.OpenUI(EUITYPE.TipAd);
+			game.Wait(1);
+			Assert.True(game.Find("FrameImage").GetComponent<RawImage>().texture.width > 0);
+			game.Wait(ProxyNetData.Instance.PopAdInfo.time);
+			Assert.Null(game.Screen<UITipAd>());
+		}
+		UIManager.Instance.OpenUI(EUITYPE.TipAd);
+		game.Wait(1);
+		Assert.Null(game.Screen<UITipAd>());
+	}
+
+	static string ServerFile(string name) => Path.Combine(AppContext.BaseDirectory, "data", "files", name);
+
+	string ApkPath(TestGame game) => Path.Combine(game.SaveFolder, "Apk", "1.1.0.apk");
+
+	[Fact]
+	public void VersionUpdateAsksDownloadsInstallsAndAForcedOneCannotBeSkipped()
+	{
+		using (TestGame game = TestGame.Boot(server: true))
+		{
+			Assert.True(game.WaitUntil(() => game.Top is UITipWindow, 20));
+			Assert.Equal("有新版本了，来更新吧！", game.Text("MainTips"));
+			game.Click("BtnTipOk");
+			Assert.True(game.WaitUntil(() => game.Top is UIMainMenu || game.Top is UITipAd));
+			Assert.Contains("InstallApk(" + ApkPath(game) + ")", Log);
+			Assert.Equal(new FileInfo(ServerFile("update_1.1.0.apk")).Length, new FileInfo(ApkPath(game)).Length);
+		}
+		using (TestGame game = TestGame.Boot(server: true))
+		{
+			Assert.True(game.WaitUntil(() => game.Top is UITipWindow, 20));
+			UIManager.Instance.CloseUI(EUITYPE.TipWindow);
+			VerUpInfo ver = ProxyNetData.Instance.verUpInfo;
+			ver.Force = true;
+			UIDownloadApk.AskForUpdate(UIDownloadApk.CheckNeedUpdate(ver.Version, ver.Force));
+			game.Wait(1);
+			Assert.Equal("发现新版本", game.Text("MainTips"));
+			Assert.Null(Host.FindActive("BtnTipCancel"));
+			game.Back();
+			Assert.True(game.Top is UITipWindow);
+
+			game.Click("BtnTipOk", 2);
+			Assert.True(game.WaitUntil(() => Log.Contains("InstallApk(")));
+			Assert.True(game.Top is UIDownloadApk);
+			Assert.Equal("100%", game.Text("ProgressValue"));
+			Assert.Null(game.Screen<UIMainMenu>());
+		}
+	}
+
+	[Fact]
+	public void VersionUpdateShowsTheNoNetworkAndMobileDataTips()
+	{
+		using (TestGame game = TestGame.Boot(server: true))
+		{
+			Assert.True(game.WaitUntil(() => game.Top is UITipWindow, 20));
+			Host.InternetReachability = NetworkReachability.NotReachable;
+			game.Click("BtnTipOk");
+			Assert.Equal("更新不成功，请检查网络是否正常哦~", game.Text("MainTips"));
+			game.Click("BtnTipOk");
+			Assert.Null(game.Screen<UIDownloadApk>());
+			Assert.NotNull(game.Screen<UIMainMenu>());
+		}
+		using (TestGame game = TestGame.Boot(server: true, network: NetworkReachability.ReachableViaCarrierDataNetwork))
+		{
+			Assert.True(game.WaitUntil(() => game.Top is UITipWindow, 20));
+			game.Click("BtnTipOk");
+			Assert.Equal("流量提醒", game.Text("MainTips"));
+			game.Click("BtnTipOk", 2);
+			Assert.True(game.WaitUntil(() => Log.Contains("InstallApk(" + ApkPath(game) + ")")));
+		}
+	}
+
+	/// <summary>Opens the promotion screen on a new device and returns the code it shows.</summary>
+	string PromotionCodeOfANewDevice()
+	{
+		using TestGame game = BootToMenu(server: false);
+		UIManager.Instance.OpenUI(EUITYPE.ADiscountActivity);
+		Assert.True(game.WaitUntil(() => game.Text("CodeText") != "Z币领取码生成中"));
+		string code = game.Text("CodeText");
+		Assert.Matches("^[A-Z0-9]{8}$", code);
+		Assert.Contains("GetDeviceUuid()", Log);
+
+		game.Click("BtnCopyCode");
+		Assert.NotNull(Host.FindActive("GetCodeSuccessTip"));
+		Assert.Contains("CopyTextToClipboard(" + code + ")", Log);
+		return code;
+	}
+
+	[Fact]
+	public void PromotionCodeIsAskedForThisDeviceShownAndCopiedAndASecondDeviceGetsItsOwn()
+	{
+		string mail = Path.Combine(Path.GetTempPath(), "abc-test-mail-" + Guid.NewGuid().ToString("N"));
+		using (Server.ContentServer.Start(18090, 18025, mail))
+		{
+			Assert.NotEqual(PromotionCodeOfANewDevice(), PromotionCodeOfANewDevice());
+		}
+	}
+
+	[Fact]
+	public void SharingFromSettingsAndTheResultScreenHandsTheShareDataToTheDevice()
+	{
+		using TestGame game = BootToMenu();
+		ShareInfo share = ProxyNetData.Instance.ShareData;
+		string handed = "ShareWeb({0}, 英语字母乐学, 和宝宝一起认识26个英文字母, http://127.0.0.1:18090/page/share, " + share.ImagePath() + ")";
+
+		UIManager.Instance.OpenUI(EUITYPE.Setting);
+		game.Wait(1);
+		game.Click("BtnRecFriend");
+		game.Click("BtnShareWeChat");
+		Assert.Contains(string.Format(handed, "WeChat"), Log);
+		Host.InternetReachability = NetworkReachability.NotReachable;
+		game.Click("BtnShareQQ");
+		Assert.Contains("MakeToast(好像没有网络了？)", Log);
+		Assert.DoesNotContain(string.Format(handed, "QQ"), Log);
+		UIManager.Instance.CloseUI(EUITYPE.Setting);
+		game.Wait(1);
+
+		GM gm = new GameObject("GM").AddComponent<GM>();
+		gm.step = EGAMESTEP.Practice;
+		BroadcastManager.Broadcast<LetterData>(ALetterManager.EnterAsynWord, AllLetter.GetLetterData(ELETTER.A));
+		game.Wait(3);
+		GameStepControl.Instance.StepFinish();
+		game.Wait(1);
+		game.Click("BtnShare");
+		game.Click("BtnResultQZone");
+		Assert.Equal("网络连接失败", game.Text("MainTips"));
+		Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		game.Click("BtnTipOk");
+		Assert.Contains(string.Format(handed, "QZone"), Log);
+	}
+
+	[Fact]
+	public void FeedbackWarnsUnderThreeCharactersAndSendsARealMessageToTheMailServer()
+	{
+		using TestGame game = BootToMenu();
+		UIManager.Instance.OpenUI(EUITYPE.Setting);
+		game.Wait(1);
+		game.Click("BtnFeedBack");
+		game.Type("InputMessage", "ab");
+		game.Click("BtnSubmitFeedBack", 0.1f);
+		Assert.Equal("请输入3-100字", game.Text("FeedBackTips"));
+
+		game.Type("InputMessage", "字母歌很好听");
+		game.Type("InputAddress", "parent@example.com");
+		game.Click("BtnSubmitFeedBack", 0.1f);
+		Assert.True(WaitReal(game, () => Host.FindActive("FeedBackTips")?.GetComponent<Text>().text == "提交成功"));
+		string mailFolder = Path.Combine(game.SaveFolder, "mail");
+		string body = MailText(Directory.GetFiles(mailFolder, "*.eml").Single());
+		Assert.Contains("反馈：字母歌很好听", body);
+		Assert.Contains("联系方式：parent@example.com", body);
+	}
+
+	/// <summary>Runs frames until the condition holds or 20 s of real time pass (the mail goes over
+	/// a real socket).</summary>
+	static bool WaitReal(TestGame game, Func<bool> done)
+	{
+		DateTime end = DateTime.Now.AddSeconds(20);
+		while (!done() && DateTime.Now < end)
+		{
+			game.Wait(0.1f);
+			System.Threading.Thread.Sleep(20);
+		}
+		return done();
+	}
+
+	/// <summary>The mail's text with its base64 parts decoded.</summary>
+	static string MailText(string file)
+	{
+		StringBuilder text = new StringBuilder();
+		foreach (string line in File.ReadAllLines(file))
+		{
+			try
+			{
+				text.AppendLine(Encoding.UTF8.GetString(Convert.FromBase64String(line)));
+			}
+			catch (FormatException)
+			{
+				text.AppendLine(line);
+			}
+		}
+		return text.ToString();
+	}
+}
