@@ -24,7 +24,10 @@ public static class AllLetter
                 {
                     Id = i,
                     Letter = letter,
-                    BelongChapter = i < 8 ? ECHAPTER.Chapter1 : i < 15 ? ECHAPTER.Chapter2 : i < 22 ? ECHAPTER.Chapter3 : ECHAPTER.Chapter4,
+                    BelongChapter = i < 8 ? ECHAPTER.Chapter1
+                        : i < 15 ? ECHAPTER.Chapter2
+                        : i < 22 ? ECHAPTER.Chapter3
+                        : ECHAPTER.Chapter4,
                     IsLearn = PlayerPrefs.GetInt(LearnKey + letter) == 1,
                 });
             }

@@ -163,7 +163,7 @@ public class FeedBackPanel : SettingChildPanelBase
             _mailClient.Port = ConfigManager.Instance.MailPort;
             _mailClient.EnableSsl = true;
             _mailClient.UseDefaultCredentials = false;
-            _mailClient.Timeout = 1;
+            _mailClient.Timeout = 30000;
             _mailClient.Credentials = new NetworkCredential("sender@feedback.example", "<SMTP_PASSWORD>");
 
             MailMessage mail = new MailMessage(

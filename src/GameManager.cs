@@ -42,7 +42,10 @@ public class GameManager : MonoBehaviour
 
     public ELETTER CurLetter { get { return CurLetterData == null ? ELETTER.A : CurLetterData.Letter; } }
 
-    public ECHAPTER CurChapter { get { return CurLetterData == null ? ECHAPTER.Chapter1 : CurLetterData.BelongChapter; } }
+    public ECHAPTER CurChapter
+    {
+        get { return CurLetterData == null ? ECHAPTER.Chapter1 : CurLetterData.BelongChapter; }
+    }
 
     public Texture2D CapitalSprite { get { return _letterResource.CapitalSprite; } }
     public Texture2D LowerSprite { get { return _letterResource.LowerSprite; } }
@@ -140,7 +143,10 @@ public class GameManager : MonoBehaviour
     public void SetLetter(LetterData letterData)
     {
         CurLetterData = letterData;
-        LetterResourceCatch.Instance.GetLetterResource(letterData.Letter, (LetterResource res) => _letterResource = res);
+        LetterResourceCatch.Instance.GetLetterResource(letterData.Letter, (LetterResource res) =>
+        {
+            _letterResource = res;
+        });
     }
 
     /// <summary>

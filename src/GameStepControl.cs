@@ -8,7 +8,8 @@ using UnityFramework;
 /// 游戏步骤控制: enters a letter, opens the level screen and runs the letter's three steps in turn
 /// (identify, play, practice) with the result screen after each; next and last step, replay, next
 /// letter and the way back to the letter select. Taps that are not on the UI go to the current
-/// step. A GM component (on the scene object "GM") chooses the letter, the first step and the show type.
+/// step. A GM component (on the scene object "GM") chooses the letter, the first step and the
+/// show type.
 /// </summary>
 public class GameStepControl : MonoBehaviour
 {
@@ -130,7 +131,8 @@ public class GameStepControl : MonoBehaviour
         }
         else
         {
-            EshowType = (ESHOWTYPE)(ProxyPlayer.Instance.GetLetterChapterList(letterData.BelongChapter).IndexOf(letterData) % 3);
+            int place = ProxyPlayer.Instance.GetLetterChapterList(letterData.BelongChapter).IndexOf(letterData);
+            EshowType = (ESHOWTYPE)(place % 3);
         }
         GameManager.Instance.SetLetter(letterData);
         for (int i = 0; i < _steps.Length; i++)
@@ -146,7 +148,8 @@ public class GameStepControl : MonoBehaviour
     /// </summary>
     void EnterNextLetter()
     {
-        EnterLetter(AllLetter.GetLetterData(((int)GameManager.Instance.CurLetter + 1) % AllLetter.GetAllLetterData().Count));
+        int next = ((int)GameManager.Instance.CurLetter + 1) % AllLetter.GetAllLetterData().Count;
+        EnterLetter(AllLetter.GetLetterData(next));
     }
 
     /// <summary>

@@ -50,8 +50,12 @@ public class LetterAnimaPlayer : MonoBehaviour
 
     private IEnumerator IE_Play(Callback<bool> openGuide)
     {
-        for (int i = 0; i < AnimaSources.Length && AnimaSources[i].PlayType != ELETTERANIMAPLAYTYPE.Finish; i++)
+        for (int i = 0; i < AnimaSources.Length; i++)
         {
+            if (AnimaSources[i].PlayType == ELETTERANIMAPLAYTYPE.Finish)
+            {
+                break;
+            }
             AudioClip clip = GetAudio(AnimaSources[i].AudioType);
             if (clip)
             {

@@ -124,7 +124,12 @@ namespace UnityFramework
             {
                 if (handle.FileName == null)
                 {
-                    handle.Result = await _client.GetStringAsync(handle.Url, handle.Cancel.Token);
+                    // An error answer's body is kept too: it carries the server's error code.
+                    using (HttpResponseMessage response = await _client.GetAsync(handle.Url, handle.Cancel.Token))
+                    {
+                        handle.Result = await response.Content.ReadAsStringAsync(handle.Cancel.Token);
+                        response.EnsureSuccessStatusCode();
+                    }
                 }
                 else
                 {

@@ -31,7 +31,7 @@ namespace Server
 			_http.Prefixes.Add("http://" + _host + "/");
 			_http.Start();
 			_mail = new MailServer(smtpPort, mailFolder);
-			_ = Serve();
+			_ = Task.Run(Serve);
 		}
 
 		/// <summary>Listens on 127.0.0.1 (HTTP and SMTP) until disposed.</summary>

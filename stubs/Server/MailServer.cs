@@ -28,7 +28,7 @@ namespace Server
 			_ = Certificate.Value;
 			_listener = new TcpListener(IPAddress.Loopback, port);
 			_listener.Start();
-			_ = Accept();
+			_ = Task.Run(Accept);
 		}
 
 		public void Dispose()

@@ -3,12 +3,14 @@
 // the host's input (Click, Drag, Type, Tap, Back, Send, network state), used by the player program and
 // the tests.
 // A frame: Start of newly active scripts, this frame's input, Update, coroutines (yield null, elapsed
-// WaitForSeconds, WaitUntil...), due Invokes, LateUpdate, then the destroys of the frame.
+// WaitForSeconds, WaitUntil...), due Invokes, LateUpdate, then the destroys of the frame. Work posted
+// to the main thread's SynchronizationContext (async completions) runs at the start of the next frame.
 // Each input call runs frames itself until its input was delivered (at least one frame).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -16,6 +18,25 @@ namespace UnityEngine
     public static class Host
     {
         const float FrameTime = 1f / 60f;
+        static readonly MainThreadContext mainThread = new MainThreadContext();
+
+        /// <summary>As Unity's: callbacks posted from other threads run on the main thread, between frames.</summary>
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            readonly Queue<(SendOrPostCallback, object)> posted = new Queue<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) { lock (posted) posted.Enqueue((d, state)); }
+
+            public void RunPosted()
+            {
+                while (true)
+                {
+                    (SendOrPostCallback d, object state) work;
+                    lock (posted) { if (posted.Count == 0) return; work = posted.Dequeue(); }
+                    Safe(() => work.d(work.state));
+                }
+            }
+        }
         static readonly Queue<Action> inputs = new Queue<Action>();
 
         /// <summary>What Application.internetReachability reports.</summary>
@@ -49,6 +70,7 @@ namespace UnityEngine
             Screen.orientation = ScreenOrientation.LandscapeLeft;
             InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             QuitRequested = false;
+            SynchronizationContext.SetSynchronizationContext(mainThread);
         }
 
         /// <summary>Runs one frame of 1/60 s.</summary>
@@ -58,6 +80,7 @@ namespace UnityEngine
             Time._deltaTime = FrameTime;
             Time._time = (float)(Engine.frame / 60.0);
             Input.BeginFrame();
+            mainThread.RunPosted();
             Engine.RunStarts();
             if (inputs.Count > 0) Safe(inputs.Dequeue());
             Engine.Pass("Update");

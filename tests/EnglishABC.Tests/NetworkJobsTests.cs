@@ -305,6 +305,130 @@ public sealed class NetworkJobsTests : IDisposable
 		Assert.Contains("联系方式：parent@example.com", body);
 	}
 
+	// The rules and branches the jobs above rest on.
+
+	[Fact]
+	public void FailedOrBadAnswersLeaveTheDataUnsetWithoutThrowing()
+	{
+		using TestGame game = BootToMenu(server: false);
+		ProxyNetData data = ProxyNetData.Instance;
+		Assert.True(data.StartAd == null && data.DiscoveryAd == null && data.ShareData == null && data.PopAdInfo == null);
+		Assert.True(data.verUpInfo == null && data.AboutusInfo == null && data.appRecommend == null && data.navigation == null);
+		Assert.Contains("Error: HTTP http://127.0.0.1:18090/api.php?ac=startAD&version=1.0.0", Log);
+
+		using (Server.ContentServer.Start(18090, 18025, Path.Combine(game.SaveFolder, "mail")))
+		{
+			HttpHandle bad = null;
+			NetworkManager.Instance.HttpStrAction(ConfigManager.Instance.HttpURLHead + "ac=nothing", h =>
+			{
+				CmdRequestData.DecodeVerUpdate(h);
+				CmdRequestData.DecodeParentCenterShow(h);
+				CmdRequestData.DecodeDiscoverList(h);
+				bad = h;
+			});
+			Assert.True(game.WaitUntil(() => bad != null));
+			Assert.Equal(EHTTPHANDLESTATE.FAILED, bad.State);
+			Assert.Equal("{\"code\":\"404\"}", bad.Result);
+			HttpHandle missing = null;
+			NetworkManager.Instance.HttpLoadFileAction("http://127.0.0.1:18090/files/none.png", Define_Path.NetPicSavePath, "none.png", false, h => missing = h);
+			Assert.True(game.WaitUntil(() => missing != null));
+			Assert.Equal(EHTTPHANDLESTATE.FAILED, missing.State);
+			Assert.False(File.Exists(Define_Path.NetPicSavePath + "none.png"));
+		}
+		Assert.True(data.verUpInfo == null && data.navigation == null && data.DiscoveryValue.Count == 0);
+		Assert.DoesNotContain("Exception: ", Log);
+		Assert.True(game.Top is UIMainMenu);
+	}
+
+	[Fact]
+	public void WithoutNetworkAtStartTheDataArrivesWhenTheNetworkReturns()
+	{
+		using TestGame game = TestGame.Boot(server: true, network: NetworkReachability.NotReachable);
+		Assert.True(game.WaitUntil(() => game.Top is UIMainMenu || game.Top is UITipAd, 20));
+		Assert.False(CmdNetStageWarring.CheckNetStage());
+		Assert.Null(ProxyNetData.Instance.navigation);
+
+		ENETWORKTYPE[] changed = null;
+		BroadcastManager.AddListener<ENETWORKTYPE, ENETWORKTYPE>(Protocal.Network, (last, current) => changed = new[] { last, current });
+		Host.InternetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		game.Wait(0.1f);
+		Assert.Equal(new[] { ENETWORKTYPE.None, ENETWORKTYPE.SPNet }, changed);
+		Assert.True(game.WaitUntil(() => ProxyNetData.Instance.navigation != null && ProxyNetData.Instance.verUpInfo != null));
+	}
+
+	[Fact]
+	public void DownloadsResumeFromTheBytesOnDiskAndAFinishedOneNeverCallsBack()
+	{
+		using TestGame game = BootToMenu();
+		string url = "http://127.0.0.1:18090/files/update_1.1.0.apk";
+		byte[] whole = File.ReadAllBytes(ServerFile("update_1.1.0.apk"));
+		string dir = Path.Combine(game.SaveFolder, "Download");
+		Directory.CreateDirectory(dir);
+		HttpHandle Load(string name, bool resume, byte[] expected)
+		{
+			HttpHandle done = null;
+			NetworkManager.Instance.HttpLoadFileAction(url, dir, name, resume, h => done = h);
+			Assert.True(game.WaitUntil(() => done != null));
+			Assert.Equal(EHTTPHANDLESTATE.SUCCESS, done.State);
+			Assert.Equal(expected, File.ReadAllBytes(Path.Combine(dir, name)));
+			return done;
+		}
+
+		// The part on disk (zeros here) is kept and only the rest is fetched.
+		byte[] resumedBytes = new byte[1000].Concat(whole.Skip(1000)).ToArray();
+		File.WriteAllBytes(Path.Combine(dir, "part"), new byte[1000]);
+		HttpHandle resumed = Load("part", true, resumedBytes);
+		Assert.Equal(whole.Length, resumed.TotalLength);
+		Assert.Equal(whole.Length, resumed.ReadLength);
+		Assert.Equal(whole.Length, Load("part", true, resumedBytes).ReadLength);
+		File.WriteAllBytes(Path.Combine(dir, "stale"), new byte[1000]);
+		Load("stale", false, whole);
+
+		bool called = false;
+		NetworkManager.Instance.HttpLoadFileAction(url, dir, "finished", true, h => called = true).Finish();
+		game.Wait(2);
+		Assert.False(called);
+	}
+
+	[Fact]
+	public void UpdateIsAskedOnlyForANewerVersionAndANormalOneThreeTimesADay()
+	{
+		using TestGame game = BootToMenu();
+		PlayerPrefs.DeleteKey("showDownLoadTimesKey" + Today);
+		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.none, UIDownloadApk.CheckNeedUpdate("1.0.0", false));
+		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.none, UIDownloadApk.CheckNeedUpdate("0.10.0", true));
+		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.normalUpdate, UIDownloadApk.CheckNeedUpdate("1.0.10", false));
+		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.normalUpdate, UIDownloadApk.CheckNeedUpdate("1.0.0.1", false));
+		for (int i = 0; i < 3; i++)
+		{
+			UIDownloadApk.AskForUpdate(UIDownloadApk.EAPKUPDATESTATE.normalUpdate);
+			game.Wait(1);
+			game.Click("BtnTipCancel");
+		}
+		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.none, UIDownloadApk.CheckNeedUpdate("1.1.0", false));
+		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.forceUpdate, UIDownloadApk.CheckNeedUpdate("1.1.0", true));
+	}
+
+	[Fact]
+	public void PromotionCodeRequestIsResentUntilTheServerAnswersAndKeptForTheDevice()
+	{
+		using TestGame game = BootToMenu(server: false);
+		UIManager.Instance.OpenUI(EUITYPE.ADiscountActivity);
+		game.Wait(1);
+		Assert.Equal("Z币领取码生成中", game.Text("CodeText"));
+		string code;
+		using (Server.ContentServer.Start(18090, 18025, Path.Combine(game.SaveFolder, "mail")))
+		{
+			Assert.True(game.WaitUntil(() => game.Text("CodeText") != "Z币领取码生成中"));
+			code = game.Text("CodeText");
+		}
+		UIManager.Instance.CloseUI(EUITYPE.ADiscountActivity);
+		game.Wait(1);
+		UIManager.Instance.OpenUI(EUITYPE.ADiscountActivity);
+		game.Wait(1);
+		Assert.Equal(code, game.Text("CodeText"));
+	}
+
 	/// <summary>Runs frames until the condition holds or 20 s of real time pass (the mail goes over
 	/// a real socket).</summary>
 	static bool WaitReal(TestGame game, Func<bool> done)
@@ -318,21 +442,11 @@ public sealed class NetworkJobsTests : IDisposable
 		return done();
 	}
 
-	/// <summary>The mail's text with its base64 parts decoded.</summary>
+	/// <summary>The mail's headers and its body (base64) decoded.</summary>
 	static string MailText(string file)
 	{
-		StringBuilder text = new StringBuilder();
-		foreach (string line in File.ReadAllLines(file))
-		{
-			try
-			{
-				text.AppendLine(Encoding.UTF8.GetString(Convert.FromBase64String(line)));
-			}
-			catch (FormatException)
-			{
-				text.AppendLine(line);
-			}
-		}
-		return text.ToString();
+		string[] parts = File.ReadAllText(file).Replace("\r\n", "\n").Split("\n\n", 2);
+		string body = System.Text.RegularExpressions.Regex.Replace(parts[1], "[^A-Za-z0-9+/=]", "");
+		return parts[0] + "\n" + Encoding.UTF8.GetString(Convert.FromBase64String(body));
 	}
 }
