@@ -30,7 +30,7 @@ static class Program
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("! " + e);
+				Console.WriteLine("! " + (e is ArgumentException ? e.Message : e.ToString()));
 			}
 		}
 	}
@@ -81,11 +81,12 @@ static class Program
 		{
 			Transform c = t.GetChild(i);
 			if (!c.gameObject.activeSelf) continue;
-			Text text = c.GetComponent<Text>();
+			InputField input = c.GetComponent<InputField>();
+			string text = input != null ? input.text : c.GetComponent<Text>()?.text;
 			string kind = c.GetComponent<Button>() != null ? " [button]" : c.GetComponent<Toggle>() != null ? " [toggle]"
-				: c.GetComponent<InputField>() != null ? " [input]" : "";
+				: input != null ? " [input]" : "";
 			sb.Append(' ', depth * 2).Append(c.name).Append(kind);
-			if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text).Append('"');
+			if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text).Append('"');
 			sb.AppendLine();
 			Walk(c, depth + 1, sb);
 		}

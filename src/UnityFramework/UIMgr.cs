@@ -207,7 +207,7 @@ namespace UnityFramework
 		}
 
 		/// <summary>
-		/// Opens the screen (or, when it is open already, only hands it to onOpened).
+		/// Opens the screen (or, when it is open already, brings it back on top and hands it to onOpened).
 		/// </summary>
 		public void OpenUI(EUITYPE type, Callback<UIBase> onOpened = null)
 		{
@@ -227,6 +227,9 @@ namespace UnityFramework
 			}
 			else
 			{
+				// Opened again: it comes back on top, the screens opened above it close.
+				for (int i = _opened.Count - 1; _opened[i] != ui; i--)
+					CloseUI(_opened[i]);
 				if (onOpened != null)
 					onOpened(ui);
 				return;

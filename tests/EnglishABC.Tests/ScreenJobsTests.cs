@@ -263,7 +263,7 @@ public sealed class ScreenJobsTests
 	// ---- the rules those jobs rest on ----
 
 	[Fact]
-	public void ScreensOpenInTheirLayerTheCoveredOnePausesAndBackGoesToTheTop()
+	public void ScreensOpenInTheirLayerTheCoveredOnePausesBackGoesToTheTopAndAReopenedOneComesOnTop()
 	{
 		using TestGame game = BootToMenu();
 		UIManager.Instance.OpenUI(EUITYPE.Waiting);
@@ -276,7 +276,8 @@ public sealed class ScreenJobsTests
 		UIBase setting = null;
 		UIManager.Instance.OpenUI(EUITYPE.Setting, ui => setting = ui);
 		Assert.Same(game.Screen<UISetting>(), setting);
-		UIManager.Instance.CloseUI(EUITYPE.Waiting);
+		// Opened again, it comes back on top (the waiting screen above it closes).
+		Assert.IsType<UISetting>(game.Top);
 		game.Click("BtnSetting");
 		Assert.Null(game.Screen<UIParentLock>());
 		game.Back();
