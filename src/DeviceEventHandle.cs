@@ -9,8 +9,6 @@ public class DeviceEventHandle : MonoBehaviour
 {
     static DeviceEventHandle _instance;
 
-    string _clipboard;
-
     public static DeviceEventHandle Instance
     {
         get
@@ -69,7 +67,6 @@ public class DeviceEventHandle : MonoBehaviour
             case "GetDeviceUuid":
                 return SystemInfo.deviceUniqueIdentifier;
             case "CopyTextToClipboard":
-                _clipboard = (string)args[0];
                 return true;
             case "IsInstalledPackage":
                 return false;

@@ -42,14 +42,6 @@ namespace UnityFramework
             if (cb != null) cb(arg1, arg2);
         }
 
-        /// <summary>
-        /// Drops every listener.
-        /// </summary>
-        public static void Clear()
-        {
-            _listeners.Clear();
-        }
-
         static void Add(ushort key, Delegate handler)
         {
             Delegate cur;

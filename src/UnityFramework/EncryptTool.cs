@@ -17,13 +17,7 @@ public static class EncryptTool
     /// </summary>
     public static string GetMD5String(string str)
     {
-        using (MD5 md5 = MD5.Create())
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(str)))
-                sb.Append(b.ToString("x2"));
-            return sb.ToString();
-        }
+        return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(str)));
     }
 }
 

@@ -28,13 +28,7 @@ namespace UnityFramework
         public List<string> AssetNameList { get; private set; }
         public Dictionary<string, Object> AssetObjectDic { get; private set; }
         public EASSETSTAGE AssetStage { get; internal set; }
-        /// <summary>
-        /// Whether the bundle may come from a downloaded update; every bundle here ships with the game.
-        /// </summary>
-        public bool HotUpdate { get; private set; }
         internal Callback<AssetItem> OnFinish;
-        internal Callback<float> OnProgress;
-        internal Callback<string> OnError;
 
         public AssetItem(string bundle, string[] assetNames)
         {
@@ -43,21 +37,21 @@ namespace UnityFramework
             AssetObjectDic = new Dictionary<string, Object>();
         }
 
+        /// <summary>
+        /// Whether the bundle may come from a downloaded update: every bundle here ships with the game,
+        /// so it changes nothing.
+        /// </summary>
         public AssetItem SetHotUpdate(bool hotUpdate)
         {
-            HotUpdate = hotUpdate;
             return this;
         }
 
         /// <summary>
-        /// onFinish gets the item when the load ends; onProgress the share loaded after each asset;
-        /// onError the path of an asset that could not be loaded.
+        /// onFinish gets the item when the load ends. The game passes no progress or error callback.
         /// </summary>
         public AssetItem SetFinishCallBack(Callback<AssetItem> onFinish, Callback<float> onProgress = null, Callback<string> onError = null)
         {
             OnFinish = onFinish;
-            OnProgress = onProgress;
-            OnError = onError;
             return this;
         }
     }
@@ -113,15 +107,9 @@ namespace UnityFramework
                 else
                     asset = Resources.Load<GameObject>(path);
                 if (asset == null)
-                {
                     failed = true;
-                    if (item.OnError != null)
-                        item.OnError(path);
-                    continue;
-                }
-                item.AssetObjectDic[item.AssetNameList[i]] = asset;
-                if (item.OnProgress != null)
-                    item.OnProgress((i + 1f) / item.AssetNameList.Count);
+                else
+                    item.AssetObjectDic[item.AssetNameList[i]] = asset;
             }
             item.AssetStage = failed ? EASSETSTAGE.None : EASSETSTAGE.EASSETSTAGE_ASSET_DONE;
             if (item.OnFinish != null)

@@ -7,11 +7,10 @@ using UnityEngine.EventSystems;
 namespace UnityFramework
 {
     /// <summary>
-    /// Implemented by singletons that run their set-up once when first created.
+    /// Marks singletons that run their set-up (OnSingletonInit) once when first created.
     /// </summary>
     public interface ISingleton
     {
-        void OnSingletonInit();
     }
 
     public static class XMDebug

@@ -16,9 +16,6 @@ namespace Server
 {
 	public sealed class ContentServer : IDisposable
 	{
-		// The promotion code's shared secret: the same as the game's EncryptTool.YiZheMD5Str.
-		const string YiZheMD5Str = "abc-letters-zcode-2017";
-
 		static readonly string DataFolder = Path.Combine(AppContext.BaseDirectory, "data");
 		readonly HttpListener _http = new HttpListener();
 		readonly MailServer _mail;
@@ -31,7 +28,7 @@ namespace Server
 			_http.Prefixes.Add("http://" + _host + "/");
 			_http.Start();
 			_mail = new MailServer(smtpPort, mailFolder);
-			_ = Task.Run(Serve);
+			_ = Task.Run(() => Serve(_http.GetContextAsync, Answer));
 		}
 
 		/// <summary>Listens on 127.0.0.1 (HTTP and SMTP) until disposed.</summary>
@@ -71,20 +68,21 @@ namespace Server
 			}
 		}
 
-		async Task Serve()
+		/// <summary>Hands each accepted request or connection to handle on a worker until the listener closes.</summary>
+		internal static async Task Serve<T>(Func<Task<T>> accept, Action<T> handle)
 		{
 			while (true)
 			{
-				HttpListenerContext context;
+				T next;
 				try
 				{
-					context = await _http.GetContextAsync();
+					next = await accept();
 				}
 				catch (Exception)
 				{
 					return; // closed
 				}
-				_ = Task.Run(() => Answer(context));
+				_ = Task.Run(() => handle(next));
 			}
 		}
 
@@ -116,7 +114,7 @@ namespace Server
 		/// time, 4002 with the same code after, 104 for a bad token.</summary>
 		string PromotionCode(string deviceId, string timeStamp, string token)
 		{
-			string expected = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(deviceId + timeStamp + YiZheMD5Str)));
+			string expected = EncryptTool.GetMD5String(deviceId + timeStamp + EncryptTool.YiZheMD5Str);
 			if (string.IsNullOrEmpty(deviceId) || !expected.Equals(token, StringComparison.OrdinalIgnoreCase))
 				return "{\"result\":\"104\"}";
 			string result = "4002", code;

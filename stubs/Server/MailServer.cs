@@ -28,29 +28,12 @@ namespace Server
 			_ = Certificate.Value;
 			_listener = new TcpListener(IPAddress.Loopback, port);
 			_listener.Start();
-			_ = Task.Run(Accept);
+			_ = Task.Run(() => ContentServer.Serve(_listener.AcceptTcpClientAsync, Talk));
 		}
 
 		public void Dispose()
 		{
 			_listener.Stop();
-		}
-
-		async Task Accept()
-		{
-			while (true)
-			{
-				TcpClient client;
-				try
-				{
-					client = await _listener.AcceptTcpClientAsync();
-				}
-				catch (Exception)
-				{
-					return; // stopped
-				}
-				_ = Task.Run(() => Talk(client));
-			}
 		}
 
 		void Talk(TcpClient client)

@@ -196,7 +196,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, methodName = methodName };
             c.stack.Push(routine);
             coroutines.Add(c);
             c.Resume();

@@ -15,9 +15,11 @@ namespace UnityEngine.Events
     [Serializable]
     public class PersistentCall
     {
+#pragma warning disable CS0649 // set from the descriptions
         [SerializeField] internal GameObject m_Target;
         [SerializeField] internal string m_MethodName;
         [SerializeField] internal GameObject m_ObjectArgument;
+#pragma warning restore CS0649
     }
 
     [Serializable]

@@ -13,7 +13,6 @@ namespace UnityEngine
         [NonSerialized] internal bool _active = true;
         [NonSerialized] internal bool _inScene;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
         /// <summary>A new active object in the scene (or, while the engine builds a prefab or a clone, outside it).</summary>
@@ -62,8 +61,7 @@ namespace UnityEngine
             // Two components that require each other: the one being added already counts.
             adding.Add(type);
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && !adding.Contains(req) && GetComponent(req) == null) AddComponent(req);
+                if (!adding.Contains(rc.m_Type0) && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             adding.Remove(type);
             if (typeof(Transform).IsAssignableFrom(type))
             {
@@ -127,16 +125,16 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>()
         {
-            if (includeInactive || activeInHierarchy)
+            if (activeInHierarchy)
             {
                 T t = GetComponent<T>();
                 if (t != null) return t;
             }
             foreach (var ch in _transform._children)
             {
-                T t = ch._gameObject.GetComponentInChildren<T>(includeInactive);
+                T t = ch._gameObject.GetComponentInChildren<T>();
                 if (t != null) return t;
             }
             return default;
@@ -180,12 +178,9 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return _gameObject; } }
         public Transform transform { get { return _gameObject?._transform; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
         public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
+        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
     }
 }

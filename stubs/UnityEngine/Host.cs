@@ -67,7 +67,6 @@ namespace UnityEngine
             PlayerPrefs.Load();
             Screen._width = width;
             Screen._height = height;
-            Screen.orientation = ScreenOrientation.LandscapeLeft;
             InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             QuitRequested = false;
             SynchronizationContext.SetSynchronizationContext(mainThread);
@@ -171,11 +170,11 @@ namespace UnityEngine
             var pos = new Vector2(x, y);
             Run(() =>
             {
-                Input.touches.Add(new Touch { fingerId = 0, position = pos, phase = TouchPhase.Began });
+                Input.touches.Add(new Touch { position = pos });
                 Pointer(pos, true, false, false);
             }, () =>
             {
-                Input.touches.Add(new Touch { fingerId = 0, position = pos, phase = TouchPhase.Ended });
+                Input.touches.Add(new Touch { position = pos });
                 Pointer(pos, false, true, false);
             });
         }

@@ -1,6 +1,6 @@
-// Stands in for the Unity engine's media types: AudioClip and AudioSource (nothing is heard; a clip plays
-// for its length on the virtual clock), Texture, Texture2D (LoadImage reads a PNG's or JPEG's size,
-// EncodeToPNG writes a PNG), RenderTexture, Sprite, SpriteRenderer and CanvasGroup.
+// Stands in for the Unity engine's media types: AudioClip and AudioSource (nothing is heard), Texture,
+// Texture2D (LoadImage reads a PNG's or JPEG's size, EncodeToPNG writes a PNG), RenderTexture, Sprite,
+// SpriteRenderer and CanvasGroup.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -24,61 +24,14 @@ namespace UnityEngine
         public bool UnloadAudioData() { return true; }
     }
 
-    /// <summary>Plays its clip from Play until the clip's length has passed (forever with loop); Pause holds
-    /// the position until UnPause; PlayOneShot plays a clip beside it.</summary>
+    /// <summary>Holds its clip; nothing is heard (AudioManager times a clip by its length).</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool mute;
-        [NonSerialized] private bool m_Playing;
-        [NonSerialized] private float m_Start, m_PausedAt = -1f, m_OneShotEnd = -1f;
 
-        public bool isPlaying
-        {
-            get
-            {
-                if (m_PausedAt >= 0f) return false;
-                if (Time.time < m_OneShotEnd) return true;
-                return m_Playing && clip != null && (loop || Time.time - m_Start < clip.length);
-            }
-        }
-
-        public void Play()
-        {
-            m_Playing = clip != null;
-            m_Start = Time.time;
-            m_PausedAt = -1f;
-        }
-
-        public void PlayOneShot(AudioClip shot) { PlayOneShot(shot, 1f); }
-
-        public void PlayOneShot(AudioClip shot, float volumeScale)
-        {
-            if (shot != null) m_OneShotEnd = Math.Max(m_OneShotEnd, Time.time + shot.length);
-        }
-
-        public void Stop()
-        {
-            m_Playing = false;
-            m_PausedAt = -1f;
-            m_OneShotEnd = -1f;
-        }
-
-        public void Pause()
-        {
-            if (m_PausedAt < 0f) m_PausedAt = Time.time;
-        }
-
-        public void UnPause()
-        {
-            if (m_PausedAt < 0f) return;
-            float held = Time.time - m_PausedAt;
-            m_Start += held;
-            if (m_OneShotEnd >= m_PausedAt) m_OneShotEnd += held;
-            m_PausedAt = -1f;
-        }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Texture : Object
@@ -186,15 +139,13 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        [SerializeField] private Texture2D m_Texture;
         [SerializeField] private Rect m_Rect;
 
-        public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { m_Texture = texture, m_Rect = rect, name = texture != null ? texture.name : "" };
+            return new Sprite { m_Rect = rect, name = texture != null ? texture.name : "" };
         }
     }
 
@@ -210,8 +161,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
 
         /// <summary>Clamped to 0..1, so stepping it by 0.05 reaches exactly 0 or 1.</summary>
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }

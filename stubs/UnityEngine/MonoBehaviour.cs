@@ -55,12 +55,6 @@ namespace UnityEngine
             if (routine != null && routine.owner == this) routine.Stop();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Engine.coroutines.ToArray())
-                if (c.owner == this && c.root == routine) c.Stop();
-        }
-
         /// <summary>Stops the coroutines started by this name (not those started from an IEnumerator).</summary>
         public void StopCoroutine(string methodName)
         {
@@ -86,7 +80,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
@@ -139,25 +132,16 @@ namespace UnityEngine
     /// <summary>Resumes on the next frame (there is no separate physics step).</summary>
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
+    /// <summary>Runs as a nested routine: it goes on waiting a frame at a time until the predicate holds.</summary>
+    public sealed class WaitUntil : IEnumerator
     {
         readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return !predicate(); }
+        public void Reset() { }
     }
 
     /// <summary>Work that the stand-in finishes at once.</summary>
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 }

@@ -37,21 +37,13 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
 
-        /// <summary>Clones original (a GameObject or component with its whole hierarchy, or an asset). References
-        /// inside the hierarchy point at the clones; the copy enters the scene and gets Awake/OnEnable.</summary>
+        /// <summary>Clones original (a GameObject or component with its whole hierarchy). References inside the
+        /// hierarchy point at the clones; the copy enters the scene and gets Awake/OnEnable.</summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject srcGo = original as GameObject ?? (original as Component)?._gameObject;
+            GameObject srcGo = original as GameObject ?? ((Component)(Object)original)._gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            if (srcGo == null)
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                map[original] = copy;
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return (T)copy;
-            }
             Engine.building++;
             GameObject root;
             try { root = CloneTree(srcGo, map); }

@@ -33,23 +33,18 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
-
-        public void SetParent(Transform p, bool worldPositionStays)
+        /// <summary>The world position, rotation and scale stay.</summary>
+        public void SetParent(Transform p)
         {
             if (p == _parent) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool was = _gameObject.activeInHierarchy;
             SetParentRaw(p);
-            if (worldPositionStays)
-            {
-                localPosition = Vector3.zero;
-                position = pos;
-                _localRotation = p == null ? rot : Quaternion.Inverse(p.rotation) * rot;
-                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-                _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-            }
+            position = pos;
+            _localRotation = p == null ? rot : Quaternion.Inverse(p.rotation) * rot;
+            Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+            _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             var go = _gameObject;
             if (!go._inScene && p != null && p._gameObject._inScene) Engine.EnterScene(go);
             else if (go._inScene && was != go.activeInHierarchy) Engine.ActiveChanged(go, !was);
@@ -70,7 +65,6 @@ namespace UnityEngine
             _parent._children.Remove(this);
             _parent._children.Add(this);
         }
-
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleCenter = 4 }
 }
 
 namespace UnityEngine.UI
@@ -21,9 +21,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] private Sprite m_Sprite;
 
@@ -37,7 +35,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         [SerializeField] private Texture m_Texture;
 
@@ -50,13 +48,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
+        public TextAnchor alignment { get; set; }
     }
 
     /// <summary>Places the active children of its RectTransform at the end of every frame (Unity rebuilds
@@ -75,12 +72,10 @@ namespace UnityEngine.UI
         protected abstract void Arrange(Rect area, List<RectTransform> children);
     }
 
-    /// <summary>Stacks the children downward from the top edge, `spacing` apart; only the vertical
-    /// placement is driven, x stays as the child has it.</summary>
+    /// <summary>Stacks the children downward from the top edge; only the vertical placement is driven,
+    /// x stays as the child has it.</summary>
     public class VerticalLayoutGroup : LayoutGroup
     {
-        public float spacing;
-
         protected override void Arrange(Rect area, List<RectTransform> children)
         {
             float top = area.yMax;
@@ -88,27 +83,25 @@ namespace UnityEngine.UI
             {
                 float h = child.sizeDelta.y;
                 child.localPosition = new Vector3(child.localPosition.x, top - h / 2f, child.localPosition.z);
-                top -= h + spacing;
+                top -= h;
             }
         }
     }
 
-    /// <summary>Cells of cellSize, `spacing` apart, filled row by row from the upper left; as many columns as fit
+    /// <summary>Cells of Unity's default 100x100, filled row by row from the upper left; as many columns as fit
     /// the width.</summary>
     public class GridLayoutGroup : LayoutGroup
     {
-        public Vector2 cellSize = new Vector2(100, 100);
-        public Vector2 spacing;
+        const float Cell = 100f;
 
         protected override void Arrange(Rect area, List<RectTransform> children)
         {
-            int columns = Math.Max(1, (int)((area.width + spacing.x) / (cellSize.x + spacing.x)));
+            int columns = Math.Max(1, (int)(area.width / Cell));
             for (int i = 0; i < children.Count; i++)
             {
                 int col = i % columns, row = i / columns;
-                children[i].sizeDelta = cellSize;
-                children[i].localPosition = new Vector3(area.xMin + col * (cellSize.x + spacing.x) + cellSize.x / 2f,
-                    area.yMax - row * (cellSize.y + spacing.y) - cellSize.y / 2f, children[i].localPosition.z);
+                children[i].sizeDelta = new Vector2(Cell, Cell);
+                children[i].localPosition = new Vector3(area.xMin + (col + 0.5f) * Cell, area.yMax - (row + 0.5f) * Cell, children[i].localPosition.z);
             }
         }
     }

@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 
         public RectTransform content;
         public bool horizontal = true;
-        public bool vertical = true;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         [NonSerialized] private bool m_Dragging;
@@ -59,11 +58,11 @@ namespace UnityEngine.UI
             if (!IsActive() || content == null) return;
             if (!m_Dragging) OnBeginDrag(eventData);
             m_PointerDelta += eventData.delta;
-            Vector2 target = m_ContentStart + new Vector2(horizontal ? m_PointerDelta.x : 0, vertical ? m_PointerDelta.y : 0);
+            Vector2 target = m_ContentStart + new Vector2(horizontal ? m_PointerDelta.x : 0, m_PointerDelta.y);
             SetContent(target);
             // Past an edge the content only goes part of the way the pointer went.
             Edges(out var vMin, out var vMax, out var cMin, out var cMax);
-            float ox = horizontal ? Offset(vMin.x, vMax.x, cMin.x, cMax.x) : 0, oy = vertical ? Offset(vMin.y, vMax.y, cMin.y, cMax.y) : 0;
+            float ox = horizontal ? Offset(vMin.x, vMax.x, cMin.x, cMax.x) : 0, oy = Offset(vMin.y, vMax.y, cMin.y, cMax.y);
             SetContent(target + new Vector2(ox - Rubber(ox, vMax.x - vMin.x), oy - Rubber(oy, vMax.y - vMin.y)));
         }
 
@@ -78,7 +77,7 @@ namespace UnityEngine.UI
             Edges(out var vMin, out var vMax, out var cMin, out var cMax);
             if (!m_Dragging)
             {
-                var offset = new Vector3(horizontal ? Offset(vMin.x, vMax.x, cMin.x, cMax.x) : 0, vertical ? Offset(vMin.y, vMax.y, cMin.y, cMax.y) : 0, 0);
+                var offset = new Vector3(horizontal ? Offset(vMin.x, vMax.x, cMin.x, cMax.x) : 0, Offset(vMin.y, vMax.y, cMin.y, cMax.y), 0);
                 if (offset != Vector3.zero)
                 {
                     Vector3 p = content.localPosition;

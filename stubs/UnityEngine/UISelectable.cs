@@ -28,18 +28,6 @@ namespace UnityEngine.UI
             get { return m_Image != null ? m_Image : GetComponent<Image>(); }
             set { m_Image = value; }
         }
-
-        /// <summary>Interactable itself and not switched off by an enclosing CanvasGroup.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                var group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled && !group.interactable) return false;
-            }
-            return true;
-        }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -52,7 +40,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) return;
+            if (!IsActive() || !interactable) return;
             m_OnClick.Invoke();
         }
     }
@@ -100,7 +88,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) return;
+            if (!IsActive() || !interactable) return;
             isOn = !isOn;
         }
     }
@@ -164,7 +152,7 @@ namespace UnityEngine.UI
 
         public void ActivateInputField()
         {
-            if (m_AllowInput || !IsActive() || !IsInteractable()) return;
+            if (m_AllowInput || !IsActive() || !interactable) return;
             if (s_Focused != null && s_Focused != this) s_Focused.DeactivateInputField();
             s_Focused = this;
             m_AllowInput = true;
@@ -189,9 +177,6 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float minValue = 0f, maxValue = 1f;
-        [SerializeField] private float m_Value;
-
-        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, minValue, maxValue); } }
+        public float value { get; set; }
     }
 }

@@ -20,34 +20,30 @@ namespace UnityEngine.Video
     {
         public VideoClip clip;
         public RenderTexture targetTexture;
-        public bool isLooping;
         [NonSerialized] private bool m_Playing;
         [NonSerialized] private double m_Played;   // seconds played before the current run
         [NonSerialized] private float m_RunStart;
 
         double Elapsed { get { return m_Played + (m_Playing ? Time.time - m_RunStart : 0); } }
 
-        public bool isPlaying { get { return m_Playing && clip != null && (isLooping || Elapsed < clip.length); } }
+        public bool isPlaying { get { return m_Playing && clip != null && Elapsed < clip.length; } }
 
         public ulong frameCount { get { return clip != null ? clip.frameCount : 0; } }
 
-        /// <summary>The frame shown: -1 before Play, then elapsed time times the frame rate (up to the last
-        /// frame, or wrapping round with isLooping).</summary>
+        /// <summary>The frame shown: -1 before Play, then elapsed time times the frame rate (up to the last frame).</summary>
         public long frame
         {
             get
             {
                 if (clip == null || (!m_Playing && m_Played == 0)) return -1;
-                double t = Elapsed;
-                if (isLooping && clip.length > 0) t %= clip.length;
-                return Math.Min((long)(t * clip.frameRate), Math.Max(0, (long)clip.frameCount - 1));
+                return Math.Min((long)(Elapsed * clip.frameRate), Math.Max(0, (long)clip.frameCount - 1));
             }
         }
 
         public void Play()
         {
             if (clip == null || isPlaying) return;
-            if (!isLooping && Elapsed >= clip.length) m_Played = 0;
+            if (Elapsed >= clip.length) m_Played = 0;
             m_Playing = true;
             m_RunStart = Time.time;
         }
