@@ -67,6 +67,7 @@ public class DeviceEventHandle : MonoBehaviour
             case "GetDeviceUuid":
                 return SystemInfo.deviceUniqueIdentifier;
             case "CopyTextToClipboard":
+                GUIUtility.systemCopyBuffer = (string)args[0];
                 return true;
             case "IsInstalledPackage":
                 return false;

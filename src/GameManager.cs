@@ -81,14 +81,14 @@ public class GameManager : MonoBehaviour
     IEnumerator StartUp()
     {
         // The UI root and the object that native code calls back by name.
-        _ = UIManager.Instance;
-        _ = DeviceEventHandle.Instance;
+        UIManager uiManager = UIManager.Instance;
+        DeviceEventHandle deviceEventHandle = DeviceEventHandle.Instance;
         yield return StartCoroutine(XmlManager.Instance.WaitParseXml(OnParseXml));
         ProxyPlayer.Instance.InitUnLockLetter();
         ProxyNetData.Instance.InitNetData();
         // RestTime is in minutes, -1 when never set.
         SetRestTime(ProxyPlayer.Instance.RestTime * 60);
-        _ = GameStepControl.Instance;
+        GameStepControl gameStepControl = GameStepControl.Instance;
         UIManager.Instance.OpenUI(EUITYPE.StartAd, (UIBase ui) => StartCoroutine(ShowStartAd((UIStartAd)ui)));
     }
 

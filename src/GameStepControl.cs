@@ -139,6 +139,8 @@ public class GameStepControl : MonoBehaviour
         {
             _steps[i].Init();
         }
+        // A fresh level screen: the one still open shows the last letter's step buttons.
+        UIManager.Instance.CloseUI(EUITYPE.Level);
         UIManager.Instance.OpenUI(EUITYPE.Level);
         GoStep((int)firstStep);
     }

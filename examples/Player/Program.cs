@@ -2,6 +2,7 @@
 // creates the boot object with GameManager, runs frames at 60 per second of virtual time and
 // takes typed commands from its standard input (see README.md). Log lines print as they happen.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -12,6 +13,14 @@ using UnityFramework;
 
 static class Program
 {
+	const string Usage = "? commands: wait S, click NAME, type NAME TEXT, drag NAME DX DY, tap X Y, back, send OBJECT METHOD ARG, network none|wifi|mobile, ui, quit";
+
+	// The arguments each command needs.
+	static readonly Dictionary<string, int> Arguments = new Dictionary<string, int>
+	{
+		{ "wait", 1 }, { "click", 1 }, { "type", 1 }, { "drag", 3 }, { "tap", 2 }, { "send", 2 }, { "network", 1 },
+	};
+
 	static void Main(string[] args)
 	{
 		string save = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "save");
@@ -41,6 +50,11 @@ static class Program
 
 	static bool Run(string[] a)
 	{
+		if (Arguments.TryGetValue(a[0], out int needed) && a.Length <= needed)
+		{
+			Console.WriteLine(Usage);
+			return true;
+		}
 		switch (a[0])
 		{
 			case "wait": Host.Wait(F(a[1])); break;
@@ -58,7 +72,7 @@ static class Program
 				break;
 			case "ui": Console.Write(Describe()); break;
 			case "quit": return false;
-			default: Console.WriteLine("? commands: wait S, click NAME, type NAME TEXT, drag NAME DX DY, tap X Y, back, send OBJECT METHOD ARG, network none|wifi|mobile, ui, quit"); break;
+			default: Console.WriteLine(Usage); break;
 		}
 		return true;
 	}

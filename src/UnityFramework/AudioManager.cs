@@ -29,7 +29,9 @@ namespace UnityFramework
             get
             {
                 if (_instance == null)
+                {
                     _instance = new GameObject("AudioManager").AddComponent<AudioManager>();
+                }
                 return _instance;
             }
         }
@@ -49,7 +51,9 @@ namespace UnityFramework
         public void PlaySound(AudioClip clip, bool together = false, int loop = 1, Callback<AudioClip> onEnd = null)
         {
             if (!together)
+            {
                 StopSound();
+            }
             Sound sound = new Sound { Loop = loop, Start = Time.time, OnEnd = onEnd };
             if (_idle.Count > 0)
             {
@@ -71,7 +75,9 @@ namespace UnityFramework
         public void StopSound()
         {
             while (_sounds.Count > 0)
+            {
                 Stop(_sounds[0]);
+            }
         }
 
         /// <summary>
@@ -82,7 +88,9 @@ namespace UnityFramework
             for (int i = _sounds.Count - 1; i >= 0; i--)
             {
                 if (_sounds[i].Source.clip == clip)
+                {
                     Stop(_sounds[i]);
+                }
             }
         }
 
@@ -91,14 +99,20 @@ namespace UnityFramework
         /// </summary>
         public void PushMusic()
         {
-            if (_musicPushed) return;
+            if (_musicPushed)
+            {
+                return;
+            }
             _musicPushed = true;
             _music.Stop();
         }
 
         public void PlayMusic()
         {
-            if (!_musicPushed) return;
+            if (!_musicPushed)
+            {
+                return;
+            }
             _musicPushed = false;
             _music.Play();
         }
@@ -122,7 +136,9 @@ namespace UnityFramework
                 AudioClip clip = sound.Source.clip;
                 float length = clip != null ? clip.length : 0;
                 if (!_sounds.Contains(sound) || Time.time <= sound.Start || Time.time - sound.Start < length)
+                {
                     continue;
+                }
                 if (sound.Loop < 0 || --sound.Loop > 0)
                 {
                     sound.Start = Time.time;
@@ -131,7 +147,9 @@ namespace UnityFramework
                 }
                 Stop(sound);
                 if (sound.OnEnd != null)
+                {
                     sound.OnEnd(clip);
+                }
             }
         }
     }

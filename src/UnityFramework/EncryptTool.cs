@@ -2,9 +2,6 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-/// <summary>
-/// Uses nothing of the engine, so the content server stand-in can compile this file too.
-/// </summary>
 public static class EncryptTool
 {
     /// <summary>

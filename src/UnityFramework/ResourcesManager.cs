@@ -69,7 +69,9 @@ namespace UnityFramework
             get
             {
                 if (_instance == null)
+                {
                     _instance = new GameObject("ResourcesManager").AddComponent<ResourcesManager>();
+                }
                 return _instance;
             }
         }
@@ -99,21 +101,35 @@ namespace UnityFramework
                 string path = item.Bundle + "/" + item.AssetNameList[i];
                 Object asset;
                 if (folder == "sounds")
+                {
                     asset = Resources.Load<AudioClip>(path);
+                }
                 else if (folder == "uitexture")
+                {
                     asset = Resources.Load<Texture2D>(path);
+                }
                 else if (folder == "video")
+                {
                     asset = Resources.Load<VideoClip>(path);
+                }
                 else
+                {
                     asset = Resources.Load<GameObject>(path);
+                }
                 if (asset == null)
+                {
                     failed = true;
+                }
                 else
+                {
                     item.AssetObjectDic[item.AssetNameList[i]] = asset;
+                }
             }
             item.AssetStage = failed ? EASSETSTAGE.None : EASSETSTAGE.EASSETSTAGE_ASSET_DONE;
             if (item.OnFinish != null)
+            {
                 item.OnFinish(item);
+            }
         }
     }
 }

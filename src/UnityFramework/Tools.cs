@@ -47,7 +47,9 @@ namespace UnityFramework
         {
             string path = GetFullPath(dir, name);
             if (File.Exists(path))
+            {
                 File.Delete(path);
+            }
         }
 
         /// <summary>
@@ -58,10 +60,14 @@ namespace UnityFramework
         {
             string path = GetFullPath(dir, name);
             if (!File.Exists(path))
+            {
                 return null;
+            }
             Texture2D tex = new Texture2D(2, 2);
             if (!tex.LoadImage(File.ReadAllBytes(path)))
+            {
                 return new Texture2D(0, 0);
+            }
             return tex;
         }
     }
@@ -91,7 +97,9 @@ namespace UnityFramework
             foreach (XmlNode node in doc.DocumentElement.ChildNodes)
             {
                 if (node.NodeType == XmlNodeType.Element)
+                {
                     DataToMyClass(node);
+                }
             }
         }
 
@@ -109,9 +117,21 @@ namespace UnityFramework
 /// </summary>
 public static class Define_Path
 {
-    public static string ApkPath { get { return Application.persistentDataPath + "/Apk/"; } }
+    public static string ApkPath
+    {
+        get
+        {
+            return Application.persistentDataPath + "/Apk/";
+        }
+    }
 
-    public static string NetPicSavePath { get { return Application.persistentDataPath + "/NetPic/"; } }
+    public static string NetPicSavePath
+    {
+        get
+        {
+            return Application.persistentDataPath + "/NetPic/";
+        }
+    }
 }
 
 /// <summary>
@@ -136,7 +156,10 @@ public class RepeatButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if (!_down) return;
+        if (!_down)
+        {
+            return;
+        }
         _down = false;
         onRelease.Invoke();
     }
@@ -144,6 +167,8 @@ public class RepeatButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     void Update()
     {
         if (_down && Time.time - _downTime >= PressDelay)
+        {
             onPress.Invoke();
+        }
     }
 }

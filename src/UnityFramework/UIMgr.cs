@@ -100,7 +100,13 @@ namespace UnityFramework
 
 		public EUITYPE UIType { get; internal set; }
 
-		public Transform Transform { get { return transform; } }
+		public Transform Transform
+		{
+			get
+			{
+				return transform;
+			}
+		}
 
 		public virtual void OnCreate()
 		{
@@ -145,7 +151,9 @@ namespace UnityFramework
 		public virtual void DisappearAnimation(Callback finishAction)
 		{
 			if (finishAction != null)
+			{
 				finishAction();
+			}
 		}
 
 		/// <summary>
@@ -158,7 +166,9 @@ namespace UnityFramework
 				Transform child = Transform.GetChild(i);
 				RectTransform rect = child.GetComponent<RectTransform>();
 				if (child.CompareTag("UIBg") && rect != null)
+				{
 					rect.sizeDelta = UIManager.Instance.UIRootSize;
+				}
 			}
 		}
 
@@ -187,7 +197,9 @@ namespace UnityFramework
 			get
 			{
 				if (_instance == null)
+				{
 					_instance = new GameObject("UIRoot").AddComponent<UIManager>();
+				}
 				return _instance;
 			}
 		}
@@ -195,14 +207,28 @@ namespace UnityFramework
 		/// <summary>
 		/// The open screens, bottom to top.
 		/// </summary>
-		public List<UIBase> OpenedUIs { get { return new List<UIBase>(_opened); } }
+		public List<UIBase> OpenedUIs
+		{
+			get
+			{
+				return new List<UIBase>(_opened);
+			}
+		}
 
-		public Vector2 UIRootSize { get { return new Vector2(Screen.width, Screen.height); } }
+		public Vector2 UIRootSize
+		{
+			get
+			{
+				return new Vector2(Screen.width, Screen.height);
+			}
+		}
 
 		public Camera UICamera()
 		{
 			if (_camera == null)
+			{
 				_camera = gameObject.AddComponent<Camera>();
+			}
 			return _camera;
 		}
 
@@ -216,7 +242,9 @@ namespace UnityFramework
 			{
 				ui = Create(type);
 				if (ui == null)
+				{
 					return;
+				}
 				ui.UIType = type;
 				ui.OnCreate();
 			}
@@ -229,15 +257,21 @@ namespace UnityFramework
 			{
 				// Opened again: it comes back on top, the screens opened above it close.
 				for (int i = _opened.Count - 1; _opened[i] != ui; i--)
+				{
 					CloseUI(_opened[i]);
+				}
 				if (onOpened != null)
+				{
 					onOpened(ui);
+				}
 				return;
 			}
 
 			int index = _opened.Count;
 			while (index > 0 && _opened[index - 1]._levelType > ui._levelType)
+			{
 				index--;
+			}
 			_opened.Insert(index, ui);
 			SortSiblings();
 
@@ -248,12 +282,18 @@ namespace UnityFramework
 			ui.Opening = false;
 			// OnVisible may have closed the screen, or opened another above it.
 			if (!_opened.Contains(ui))
+			{
 				return;
+			}
 			if (ui != _top)
+			{
 				ui._handelAble = false;
+			}
 			ui.StartCoroutine(ui.AppearAnimation());
 			if (onOpened != null)
+			{
 				onOpened(ui);
+			}
 		}
 
 		public void CloseUI(EUITYPE type, Callback onClosed = null)
@@ -275,21 +315,33 @@ namespace UnityFramework
 		public void CloseUI(UIBase ui, Callback onClosed = null)
 		{
 			if (!_opened.Remove(ui))
+			{
 				return;
+			}
 			if (ui._destroyType == UIDestroyType.Hide)
+			{
 				_hidden[ui.UIType] = ui;
+			}
 			ui.OnStop();
 			SetTop();
 			ui.DisappearAnimation(() =>
 			{
 				if (ui == null || _opened.Contains(ui))
+				{
 					return;
+				}
 				if (ui._destroyType == UIDestroyType.Hide)
+				{
 					ui.gameObject.SetActive(false);
+				}
 				else
+				{
 					Destroy(ui.gameObject);
+				}
 				if (onClosed != null)
+				{
 					onClosed();
+				}
 			});
 		}
 
@@ -299,19 +351,27 @@ namespace UnityFramework
 		internal static void Forget(UIBase ui)
 		{
 			if (_instance == null)
+			{
 				return;
+			}
 			_instance._opened.Remove(ui);
 			if (_instance._hidden.ContainsValue(ui))
+			{
 				_instance._hidden.Remove(ui.UIType);
+			}
 			if (_instance._top == ui)
+			{
 				_instance._top = null;
+			}
 		}
 
 		void Update()
 		{
 			// The back key goes to the screen on top.
 			if (Input.GetKeyDown(KeyCode.Escape) && _top != null)
+			{
 				_top.OnBackPressed();
+			}
 		}
 
 		UIBase Find(EUITYPE type)
@@ -319,7 +379,9 @@ namespace UnityFramework
 			for (int i = _opened.Count - 1; i >= 0; i--)
 			{
 				if (_opened[i].UIType == type)
+				{
 					return _opened[i];
+				}
 			}
 			UIBase ui;
 			_hidden.TryGetValue(type, out ui);
@@ -335,7 +397,9 @@ namespace UnityFramework
 			{
 				Debug.LogError("UIManager: no screen at Resources/UI/" + type);
 				if (go != null)
+				{
 					Destroy(go);
+				}
 				return null;
 			}
 			go.name = type.ToString();
@@ -350,21 +414,31 @@ namespace UnityFramework
 		{
 			UIBase top = _opened.Count > 0 ? _opened[_opened.Count - 1] : null;
 			if (top == _top)
+			{
 				return;
+			}
 			UIBase old = _top;
 			_top = top;
 			if (old != null && _opened.Contains(old))
+			{
 				old.OnPause();
+			}
 			if (top != null && top.Opening)
+			{
 				top._handelAble = true;
+			}
 			else if (top != null)
+			{
 				top.OnResume();
+			}
 		}
 
 		void SortSiblings()
 		{
 			for (int i = 0; i < _opened.Count; i++)
+			{
 				_opened[i].transform.SetAsLastSibling();
+			}
 		}
 	}
 }

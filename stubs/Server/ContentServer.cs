@@ -17,6 +17,8 @@ namespace Server
 	public sealed class ContentServer : IDisposable
 	{
 		static readonly string DataFolder = Path.Combine(AppContext.BaseDirectory, "data");
+		/// <summary>Salt of the promotion-code token, the one the game adds.</summary>
+		const string TokenSalt = "abc-letters-zcode-2017";
 		readonly HttpListener _http = new HttpListener();
 		readonly MailServer _mail;
 		readonly string _host;
@@ -114,7 +116,7 @@ namespace Server
 		/// time, 4002 with the same code after, 104 for a bad token.</summary>
 		string PromotionCode(string deviceId, string timeStamp, string token)
 		{
-			string expected = EncryptTool.GetMD5String(deviceId + timeStamp + EncryptTool.YiZheMD5Str);
+			string expected = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(deviceId + timeStamp + TokenSalt)));
 			if (string.IsNullOrEmpty(deviceId) || !expected.Equals(token, StringComparison.OrdinalIgnoreCase))
 				return "{\"result\":\"104\"}";
 			string result = "4002", code;

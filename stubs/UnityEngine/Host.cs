@@ -45,9 +45,6 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; set; }
 
-        /// <summary>All live scene objects, in creation order.</summary>
-        public static GameObject[] SceneObjects { get { return Engine.objects.Where(o => !o._destroyed).ToArray(); } }
-
         /// <summary>An active-in-hierarchy scene object by name, the most recently created first.</summary>
         public static GameObject FindActive(string name) { return Engine.FindActive(name); }
 

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's platform services: Application, Screen, SystemInfo, PlayerPrefs
+// Stands in for the Unity engine's platform services: Application, Screen, the clipboard, SystemInfo, PlayerPrefs
 // (kept in a file), Debug (to the console), Time (the host's virtual clock), Input (fed by the host),
 // and Android's Java bridge (absent: this player is never Android).
 using System;
@@ -38,6 +38,12 @@ namespace UnityEngine
         public static int height { get { return _height; } }
         /// <summary>Kept as set; a desktop player does not turn its window.</summary>
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+    }
+
+    public static class GUIUtility
+    {
+        /// <summary>The clipboard, kept while the player runs.</summary>
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     public static class SystemInfo

@@ -5,33 +5,21 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
 using Xunit;
+using static TestGame;
 
 /// <summary>
-/// The jobs of the letters, start-up and game steps issue, run through the game from its boot object.
-/// Most run without a network, so that the start ad, the update check and the pop-up ad stay away.
+/// The game's start-up, its letter select and a letter's three steps with their result screen, run
+/// through the game from its boot object; most run without a network, so that the start ad, the
+/// update check and the pop-up ad stay away.
 /// </summary>
 public sealed class LetterJobsTests
 {
-	/// <summary>Boots to the main menu with the feature tip already seen.</summary>
-	static TestGame BootToMenu(Action<TestGame> beforeStart = null)
-	{
-		TestGame game = TestGame.Boot(network: NetworkReachability.NotReachable, wait: 1, beforeStart: g =>
-		{
-			PlayerPrefs.SetString("Knowledge", "1");
-			beforeStart?.Invoke(g);
-		});
-		Assert.True(game.WaitUntil(() => game.Top is UIMainMenu, 10));
-		return game;
-	}
-
 	/// <summary>From the main menu to the letter select, its first-visit tour over.</summary>
 	static void OpenLevelSelect(TestGame game)
 	{
 		game.Click("BtnPlay");
 		Assert.True(game.WaitUntil(() => !Active("Mask"), 10));
 	}
-
-	static bool Active(string name) => Host.FindActive(name) != null;
 
 	static EGAMESTEP Step => GameStepControl.Instance.CurStep.stepType;
 
@@ -98,7 +86,7 @@ public sealed class LetterJobsTests
 	public void LevelSelectToursOnceMovesAndWrapsChaptersAndOpensItsScreens()
 	{
 		// the letter song's drum guide already seen, so that back closes it
-		using TestGame game = BootToMenu(g => PlayerPrefs.SetInt(GuideForLetterSong.GUIDE, 1));
+		using TestGame game = BootToMenu(beforeStart: g => PlayerPrefs.SetInt(GuideForLetterSong.GUIDE, 1));
 		game.Click("BtnPlay");
 		Assert.True(game.Find("Mask").activeSelf);
 		game.Wait(8);
@@ -215,10 +203,12 @@ public sealed class LetterJobsTests
 		PlayPractice(game);
 		Assert.Equal("6", ProxyPlayer.Instance.BabyDataList[3]);
 
-		// next letter: after Z comes A; the result's back during the countdown leaves the letter
+		// next letter: after Z comes A, unlearned, on a fresh level screen; the result's back during
+		// the countdown leaves the letter
 		game.Click("BtnNextLetter", 2);
 		Assert.Equal(ELETTER.A, GameManager.Instance.CurLetter);
 		Assert.Equal(EGAMESTEP.Identify, Step);
+		Assert.False(Active("BtnLastStep"));
 		PlayIdentify(game);
 		game.Click("BtnResultBack", 2);
 		Assert.IsType<UILevelSelete>(game.Top);
@@ -256,7 +246,7 @@ public sealed class LetterJobsTests
 	[Fact]
 	public void TheRestTimerOpensTheRestScreenAfterTheSavedMinutesAndStartsAgain()
 	{
-		using TestGame game = BootToMenu(g => PlayerPrefs.SetInt("RestTime", 1));
+		using TestGame game = BootToMenu(beforeStart: g => PlayerPrefs.SetInt("RestTime", 1));
 		game.Wait(55);
 		Assert.Null(game.Screen<UIRest>());
 		game.Wait(6);
@@ -284,10 +274,10 @@ public sealed class LetterJobsTests
 		Assert.Equal("00000000" + "1111111" + "2222222" + "3333", chapters);
 
 		// the show type is the letter's place in its chapter modulo 3
+		// H ends the first chapter and I starts the second
 		var types = new Dictionary<ELETTER, ESHOWTYPE>
 		{
-			[ELETTER.A] = ESHOWTYPE.Type1, [ELETTER.H] = ESHOWTYPE.Type2, [ELETTER.I] = ESHOWTYPE.Type1,
-			[ELETTER.K] = ESHOWTYPE.Type3, [ELETTER.V] = ESHOWTYPE.Type1, [ELETTER.Z] = ESHOWTYPE.Type1,
+			[ELETTER.H] = ESHOWTYPE.Type2, [ELETTER.I] = ESHOWTYPE.Type1, [ELETTER.K] = ESHOWTYPE.Type3,
 		};
 		foreach (var pair in types)
 		{

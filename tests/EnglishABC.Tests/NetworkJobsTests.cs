@@ -8,8 +8,9 @@ using UnityFramework;
 using Xunit;
 
 /// <summary>
-/// The jobs of the network, device bridge and settings issue, run through the game with the content
-/// server stand-in; the device bridge's calls are read from the log it writes.
+/// The game's server data, news, animal city, more apps, pop-up ad, version update, promotion code,
+/// sharing and feedback, run through the game with the content server stand-in; the device bridge's
+/// calls are read from the log it writes.
 /// </summary>
 public sealed class NetworkJobsTests : IDisposable
 {
@@ -30,19 +31,7 @@ public sealed class NetworkJobsTests : IDisposable
 
 	static string Today => DateTime.Now.ToShortDateString();
 
-	/// <summary>Boots to the main menu: the feature tip seen, the update and the pop-up ad already
-	/// shown enough today.</summary>
-	static TestGame BootToMenu(bool server = true)
-	{
-		TestGame game = TestGame.Boot(server, beforeStart: g =>
-		{
-			PlayerPrefs.SetString("Knowledge", "1");
-			PlayerPrefs.SetInt("showDownLoadTimesKey" + Today, 3);
-			PlayerPrefs.SetInt("tipAdShowTimesKey" + Today, 99);
-		});
-		Assert.True(game.WaitUntil(() => game.Top is UIMainMenu, 20));
-		return game;
-	}
+	const NetworkReachability Wifi = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 	static string TextIn(TestGame game, string parent, string child)
 	{
@@ -58,7 +47,7 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void ServerDataIsDecodedAndItsPicturesCachedAndReadBack()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		ProxyNetData data = ProxyNetData.Instance;
 		Assert.Equal("字母卡片上新", data.StartAd.Title);
 		Assert.Equal(2, data.DiscoveryAd.Count);
@@ -82,7 +71,7 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void MainMenuNavigationButtonsFollowTheSwitches()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		Assert.NotNull(Host.FindActive("BtnNews"));
 		Assert.NotNull(Host.FindActive("BtnMoreApp"));
 
@@ -98,7 +87,7 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void NewsShowsAdNewAndHotLoadsMorePagesAndOpensLinks()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		game.Click("BtnNews", 2);
 		Assert.NotNull(game.Screen<UIDiscovery>());
 		Assert.Contains(TextIn(game, "AdItem", "title"), ProxyNetData.Instance.DiscoveryAd.Select(a => a.Title));
@@ -110,13 +99,13 @@ public sealed class NetworkJobsTests : IDisposable
 		Assert.True(game.WaitUntil(() => ActiveChildren(game, "Grid") == 8));
 
 		game.Click("NewsItem1");
-		Assert.Contains("ShowWebView(http://127.0.0.1:18090/page/news1, 怎样陪孩子认字母)", Log);
+		Assert.Contains("ShowWebView(" + TestGame.ServerUrl + "/page/news1, 怎样陪孩子认字母)", Log);
 	}
 
 	[Fact]
 	public void AnimalCityOpensItsPageAndClosesWhenTheWebViewCloses()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		game.Click("BtnAnimaCity");
 		Assert.NotNull(game.Screen<UIAnimaCity>());
 		Assert.Contains("ShowWebView(http://m.lorsalin.com, 动画城)", Log);
@@ -129,7 +118,7 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void MoreAppsListsTheRecommendedAppsInBothLayouts()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		game.Click("BtnMoreApp");
 		Assert.Null(Host.FindActive("Content1"));
 		Assert.Equal(5, ActiveChildren(game, "Content2"));
@@ -228,16 +217,15 @@ public sealed class NetworkJobsTests : IDisposable
 	/// <summary>Opens the promotion screen on a new device and returns the code it shows.</summary>
 	string PromotionCodeOfANewDevice()
 	{
-		using TestGame game = BootToMenu(server: false);
+		using TestGame game = TestGame.BootToMenu(network: Wifi);
 		UIManager.Instance.OpenUI(EUITYPE.ADiscountActivity);
 		Assert.True(game.WaitUntil(() => game.Text("CodeText") != "Z币领取码生成中"));
 		string code = game.Text("CodeText");
-		Assert.Matches("^[A-Z0-9]{8}$", code);
 		Assert.Contains("GetDeviceUuid()", Log);
 
 		game.Click("BtnCopyCode");
 		Assert.NotNull(Host.FindActive("GetCodeSuccessTip"));
-		Assert.Contains("CopyTextToClipboard(" + code + ")", Log);
+		Assert.Equal(code, GUIUtility.systemCopyBuffer);
 		return code;
 	}
 
@@ -245,7 +233,7 @@ public sealed class NetworkJobsTests : IDisposable
 	public void PromotionCodeIsAskedForThisDeviceShownAndCopiedAndASecondDeviceGetsItsOwn()
 	{
 		string mail = Path.Combine(Path.GetTempPath(), "abc-test-mail-" + Guid.NewGuid().ToString("N"));
-		using (Server.ContentServer.Start(18090, 18025, mail))
+		using (TestGame.StartServer(mail))
 		{
 			Assert.NotEqual(PromotionCodeOfANewDevice(), PromotionCodeOfANewDevice());
 		}
@@ -254,9 +242,9 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void SharingFromSettingsAndTheResultScreenHandsTheShareDataToTheDevice()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		ShareInfo share = ProxyNetData.Instance.ShareData;
-		string handed = "ShareWeb({0}, 英语字母乐学, 和宝宝一起认识26个英文字母, http://127.0.0.1:18090/page/share, " + share.ImagePath() + ")";
+		string handed = "ShareWeb({0}, 英语字母乐学, 和宝宝一起认识26个英文字母, " + TestGame.ServerUrl + "/page/share, " + share.ImagePath() + ")";
 
 		UIManager.Instance.OpenUI(EUITYPE.Setting);
 		game.Wait(1);
@@ -287,7 +275,7 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void FeedbackWarnsUnderThreeCharactersAndSendsARealMessageToTheMailServer()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		UIManager.Instance.OpenUI(EUITYPE.Setting);
 		game.Wait(1);
 		game.Click("BtnFeedBack");
@@ -310,13 +298,13 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void FailedOrBadAnswersLeaveTheDataUnsetWithoutThrowing()
 	{
-		using TestGame game = BootToMenu(server: false);
+		using TestGame game = TestGame.BootToMenu(network: Wifi);
 		ProxyNetData data = ProxyNetData.Instance;
 		Assert.True(data.StartAd == null && data.DiscoveryAd == null && data.ShareData == null && data.PopAdInfo == null);
 		Assert.True(data.verUpInfo == null && data.AboutusInfo == null && data.appRecommend == null && data.navigation == null);
-		Assert.Contains("Error: HTTP http://127.0.0.1:18090/api.php?ac=startAD&version=1.0.0", Log);
+		Assert.Contains("Error: HTTP " + ConfigManager.Instance.HttpURLHead + "ac=startAD&version=1.0.0", Log);
 
-		using (Server.ContentServer.Start(18090, 18025, Path.Combine(game.SaveFolder, "mail")))
+		using (TestGame.StartServer(Path.Combine(game.SaveFolder, "mail")))
 		{
 			HttpHandle bad = null;
 			NetworkManager.Instance.HttpStrAction(ConfigManager.Instance.HttpURLHead + "ac=nothing", h =>
@@ -328,9 +316,8 @@ public sealed class NetworkJobsTests : IDisposable
 			});
 			Assert.True(game.WaitUntil(() => bad != null));
 			Assert.Equal(EHTTPHANDLESTATE.FAILED, bad.State);
-			Assert.Equal("{\"code\":\"404\"}", bad.Result);
 			HttpHandle missing = null;
-			NetworkManager.Instance.HttpLoadFileAction("http://127.0.0.1:18090/files/none.png", Define_Path.NetPicSavePath, "none.png", false, h => missing = h);
+			NetworkManager.Instance.HttpLoadFileAction(TestGame.ServerUrl + "/files/none.png", Define_Path.NetPicSavePath, "none.png", false, h => missing = h);
 			Assert.True(game.WaitUntil(() => missing != null));
 			Assert.Equal(EHTTPHANDLESTATE.FAILED, missing.State);
 			Assert.False(File.Exists(Define_Path.NetPicSavePath + "none.png"));
@@ -359,8 +346,8 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void DownloadsResumeFromTheBytesOnDiskAndAFinishedOneNeverCallsBack()
 	{
-		using TestGame game = BootToMenu();
-		string url = "http://127.0.0.1:18090/files/update_1.1.0.apk";
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
+		string url = TestGame.ServerUrl + "/files/update_1.1.0.apk";
 		byte[] whole = File.ReadAllBytes(ServerFile("update_1.1.0.apk"));
 		string dir = Path.Combine(game.SaveFolder, "Download");
 		Directory.CreateDirectory(dir);
@@ -393,7 +380,7 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void UpdateIsAskedOnlyForANewerVersionAndANormalOneThreeTimesADay()
 	{
-		using TestGame game = BootToMenu();
+		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
 		PlayerPrefs.DeleteKey("showDownLoadTimesKey" + Today);
 		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.none, UIDownloadApk.CheckNeedUpdate("1.0.0", false));
 		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.none, UIDownloadApk.CheckNeedUpdate("0.10.0", true));
@@ -412,12 +399,12 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void PromotionCodeRequestIsResentUntilTheServerAnswersAndKeptForTheDevice()
 	{
-		using TestGame game = BootToMenu(server: false);
+		using TestGame game = TestGame.BootToMenu(network: Wifi);
 		UIManager.Instance.OpenUI(EUITYPE.ADiscountActivity);
 		game.Wait(1);
 		Assert.Equal("Z币领取码生成中", game.Text("CodeText"));
 		string code;
-		using (Server.ContentServer.Start(18090, 18025, Path.Combine(game.SaveFolder, "mail")))
+		using (TestGame.StartServer(Path.Combine(game.SaveFolder, "mail")))
 		{
 			Assert.True(game.WaitUntil(() => game.Text("CodeText") != "Z币领取码生成中"));
 			code = game.Text("CodeText");

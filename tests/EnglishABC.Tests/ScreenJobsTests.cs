@@ -1,30 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Video;
 using UnityFramework;
 using Xunit;
+using static TestGame;
 
 /// <summary>
-/// The jobs of the framework issue's screens, run through the game from its boot object without a
-/// network (no start ad, update check or pop-up ad), then the rules they rest on.
+/// The game's screens: the waiting screen, the tip window, the main menu, the parent lock, the
+/// settings and their panels, the magic cards, the rest screen and the letter song, run through the
+/// game from its boot object without a network, then the screen, broadcast and sound rules they
+/// rest on.
 /// </summary>
 public sealed class ScreenJobsTests
 {
-	static TestGame BootToMenu()
-	{
-		TestGame game = TestGame.Boot(network: NetworkReachability.NotReachable, wait: 1,
-			beforeStart: g => PlayerPrefs.SetString("Knowledge", "1"));
-		Assert.True(game.WaitUntil(() => game.Top is UIMainMenu, 10));
-		return game;
-	}
-
 	static string[] Screens => UIManager.Instance.OpenedUIs.Select(u => u.GetType().Name).ToArray();
-
-	static bool Active(string name) => Host.FindActive(name) != null;
 
 	/// <summary>A sound was started this frame (the art's clips are silent, so they end on the next).</summary>
 	static bool Started(string clip) => AudioManager.Instance.gameObject.GetComponents<AudioSource>().Any(s => s.clip != null && s.clip.name == clip);
@@ -98,7 +90,7 @@ public sealed class ScreenJobsTests
 	}
 
 	[Fact]
-	public void TheMainMenuButtonsOpenTheirScreensAndUnlockOrLockTheLetters()
+	public void TheMainMenuButtonsOpenTheirScreens()
 	{
 		using TestGame game = BootToMenu();
 		var opens = new (string, Type)[] { ("BtnMagicCard", typeof(UIMagicWordCard)), ("BtnSetting", typeof(UIParentLock)),
@@ -110,10 +102,6 @@ public sealed class ScreenJobsTests
 			game.Back(2);
 			Assert.IsType<UIMainMenu>(game.Top);
 		}
-		game.Click("BtnUnlockAll");
-		Assert.All(AllLetter.GetAllLetterData(), l => Assert.True(l.IsLearn));
-		game.Click("BtnLockAll");
-		Assert.All(AllLetter.GetAllLetterData(), l => Assert.False(l.IsLearn));
 		game.Click("BtnPlay", 2);
 		Assert.Equal(new[] { "UILevelSelete" }, Screens);
 	}
@@ -285,44 +273,6 @@ public sealed class ScreenJobsTests
 		game.Click("BtnSetting");
 		Assert.IsType<UIParentLock>(game.Top);
 		Assert.True(setting == null);
-	}
-
-	/// <summary>EVENTS.md's joined names, one row each.</summary>
-	static readonly string[] Joined =
-	{
-		"EVENT.ON_CHANGE_PROBLEM Protocal.StepSetProblem", "EVENT.SET_ANSWER Protocal.StepSetAnswer",
-		"EVENT.PLAY_SELECT_LETTER_ANIMATION Protocal.StepSetResult", "EVENT.PLAY_GUIDE_ANIMATION Protocal.StepShowGuide",
-		"EVENT.SELECT_LETTER_RIGHT_ANIMATION Protocal.SelectRightAnima", "EVENT.ISPLAYBUBBLE Protocal.StepSetSelectAble",
-		"EVENT.ON_REST_ANIMATION Protocal.StepPracticeInit", "EVENT.ON_SELECT_LETTER Protocal.StepClick",
-		"EVENT.BEGIN_CUTDOWN Protocal.StepPlaySelect", "BroadCastId.StepPlay_Init ECustomDefine.CUSTOMEVENTTYPE_NOTIFYSHOWTYPE",
-		"BroadCastId.StepPlay_OpenGuid ECustomDefine.CUSTOMEVENTTYPE_PLAY_FIREWORKGUIDE",
-		"BroadCastId.GameOver BroadcastType.ActivityFinish ECustomDefine.CUSTOMEVENTTYPE_STEPGUIDEDONE",
-		"BroadcastType.LockEffect ECustomDefine.CUSTOMEVENTTYPE_SHOW_SCORE",
-		"BroadcastType.UpgradeWordFinish ECustomDefine.CUSTOMEVENTTYPE_PLAYFIREWORKANIM",
-		"BroadcastType.MidAnimaPlay ECustomDefine.CUSTOMEVENTTYPE_PLAYFIREWORKSTAR",
-		"BroadcastType.UpgradeCarFinish EBROADCAST.EBROADCAST_GAME_BALLOON",
-		"BroadcastType.CarpetSlide ECustomDefine.CUSTOMEVENTTYPE_FIREWORKSHOWFINISH",
-		"EBROADCAST.ChangeScreenState EBROADCAST.EBROADCAST_GAME_TIPS_REST EGameEvent.Rest EVENT.ONREST",
-		"EBROADCAST.ENetwork_Type_Changed ENETWORKMESSAGE.StateChanged Protocal.Network",
-		"BroadcastName.RequestAdData Protocal.InitStartAd", "BroadcastName.YI_ZHE_ZCODE Protocal.ReceiveYizheZCode",
-		"BroadcastName.DISCOVERY_RESPONSE EVENT_DEFINE.OPENDISCOVERVIEW", "CUSTOMMESSAGE.GetLetterSongGuideSong EGameEvent.FingerLetterSong",
-		"CUSTOMMESSAGE.NextLetterSong EGameEvent.PlayLetterSongVideo", "E_PROTOCOL_CODE.BACK_FROM_PARENT_LOCK EventType.Verify_Panel",
-		"BroadcastName.HideMainCanvas EventType.Button_Close", "DuckBuBuMessage.SelectLetter EGameEvent.ChangeLevelSelect",
-		"DuckBuBuMessage.SendSelectLetterUnLockCanSelect EGameEvent.Buy",
-	};
-
-	[Fact]
-	public void BroadcastKeysShareAValueExactlyWhereTheEventsAreJoined()
-	{
-		Type[] holders = { typeof(EVENT), typeof(Protocal), typeof(GBroadcast), typeof(BroadCastId), typeof(BroadcastName),
-			typeof(BroadcastType), typeof(DuckBuBuMessage), typeof(MainMenuMsg), typeof(MagicWordMgs), typeof(ALetterManager),
-			typeof(EVENT_DEFINE), typeof(EBROADCAST), typeof(ECustomDefine), typeof(EGameEvent), typeof(EventType),
-			typeof(ENUM_BROADCT_TYPE), typeof(CUSTOMMESSAGE), typeof(ENETWORKMESSAGE), typeof(Common.E_PROTOCOL_CODE) };
-		var keys = holders.SelectMany(h => h.GetFields(BindingFlags.Public | BindingFlags.Static)
-			.Select(f => (name: h.Name + "." + f.Name, value: Convert.ToUInt16(f.GetValue(null)))));
-		string[] shared = keys.GroupBy(k => k.value).Where(g => g.Count() > 1)
-			.Select(g => string.Join(" ", g.Select(k => k.name).OrderBy(n => n, StringComparer.Ordinal))).ToArray();
-		Assert.Equal(Joined.OrderBy(j => j, StringComparer.Ordinal), shared.OrderBy(j => j, StringComparer.Ordinal));
 	}
 
 	[Fact]

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -21,6 +22,18 @@ public sealed class TestGame : IDisposable
 	public string SaveFolder { get; private set; }
 	IDisposable _server;
 
+	/// <summary>The tests' own Config.txt (Resources/ of the tests' output) puts the game and the
+	/// tests' server on other ports than the README's server stand-in.</summary>
+	static readonly JsonElement Config = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Config.txt"))).RootElement;
+
+	/// <summary>"http://127.0.0.1:PORT" of the tests' server.</summary>
+	public static readonly string ServerUrl = new Uri(Config.GetProperty("HttpURLHead").GetString()).GetLeftPart(UriPartial.Authority);
+
+	public static IDisposable StartServer(string mailFolder)
+	{
+		return Server.ContentServer.Start(new Uri(ServerUrl).Port, Config.GetProperty("MailPort").GetInt32(), mailFolder);
+	}
+
 	/// <summary>server: start the content server stand-in; beforeStart: runs after the engine
 	/// is reset and before the boot object exists (PlayerPrefs, network state...).</summary>
 	public static TestGame Boot(bool server = false, NetworkReachability network = NetworkReachability.ReachableViaLocalAreaNetwork,
@@ -33,12 +46,32 @@ public sealed class TestGame : IDisposable
 		Host.Init(game.SaveFolder);
 		Host.InternetReachability = network;
 		if (server)
-			game._server = Server.ContentServer.Start(18090, 18025, Path.Combine(game.SaveFolder, "mail"));
+			game._server = StartServer(Path.Combine(game.SaveFolder, "mail"));
 		beforeStart?.Invoke(game);
 		new GameObject("GameManager").AddComponent<GameManager>();
 		Host.Wait(wait);
 		return game;
 	}
+
+	/// <summary>Boots to the main menu with the feature tip seen, the update and the pop-up ad
+	/// already shown enough today. Without a network the start ad, the update check and the pop-up
+	/// ad stay away.</summary>
+	public static TestGame BootToMenu(bool server = false, NetworkReachability network = NetworkReachability.NotReachable,
+		Action<TestGame> beforeStart = null)
+	{
+		string today = DateTime.Now.ToShortDateString();
+		TestGame game = Boot(server, network, g =>
+		{
+			PlayerPrefs.SetString("Knowledge", "1");
+			PlayerPrefs.SetInt("showDownLoadTimesKey" + today, 3);
+			PlayerPrefs.SetInt("tipAdShowTimesKey" + today, 99);
+			beforeStart?.Invoke(g);
+		}, wait: 1);
+		Assert.True(game.WaitUntil(() => game.Top is UIMainMenu, 20));
+		return game;
+	}
+
+	public static bool Active(string name) => Host.FindActive(name) != null;
 
 	public void Wait(float seconds) => Host.Wait(seconds);
 
