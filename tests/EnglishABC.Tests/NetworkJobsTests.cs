@@ -29,8 +29,6 @@ public sealed class NetworkJobsTests : IDisposable
 
 	string Log => _log.ToString();
 
-	static string Today => DateTime.Now.ToShortDateString();
-
 	const NetworkReachability Wifi = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 	static string TextIn(TestGame game, string parent, string child)
@@ -135,7 +133,7 @@ public sealed class NetworkJobsTests : IDisposable
 	[Fact]
 	public void PopUpAdShowsTheFeatureTipOnceThenThePictureWithinItsDailyNumber()
 	{
-		using TestGame game = TestGame.Boot(server: true, beforeStart: g => PlayerPrefs.SetInt("showDownLoadTimesKey" + Today, 3));
+		using TestGame game = TestGame.Boot(server: true, beforeStart: g => PlayerPrefs.SetInt("showDownLoadTimesKey" + TestGame.Today, 3));
 		Assert.True(game.WaitUntil(() => game.Screen<UITipAd>() != null, 20));
 		Assert.NotNull(Host.FindActive("CharacteristicRoot"));
 		game.Click("BtnCloseFeatureTip");
@@ -381,7 +379,7 @@ public sealed class NetworkJobsTests : IDisposable
 	public void UpdateIsAskedOnlyForANewerVersionAndANormalOneThreeTimesADay()
 	{
 		using TestGame game = TestGame.BootToMenu(server: true, network: Wifi);
-		PlayerPrefs.DeleteKey("showDownLoadTimesKey" + Today);
+		PlayerPrefs.DeleteKey("showDownLoadTimesKey" + TestGame.Today);
 		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.none, UIDownloadApk.CheckNeedUpdate("1.0.0", false));
 		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.none, UIDownloadApk.CheckNeedUpdate("0.10.0", true));
 		Assert.Equal(UIDownloadApk.EAPKUPDATESTATE.normalUpdate, UIDownloadApk.CheckNeedUpdate("1.0.10", false));

@@ -59,17 +59,19 @@ public sealed class TestGame : IDisposable
 	public static TestGame BootToMenu(bool server = false, NetworkReachability network = NetworkReachability.NotReachable,
 		Action<TestGame> beforeStart = null)
 	{
-		string today = DateTime.Now.ToShortDateString();
 		TestGame game = Boot(server, network, g =>
 		{
 			PlayerPrefs.SetString("Knowledge", "1");
-			PlayerPrefs.SetInt("showDownLoadTimesKey" + today, 3);
-			PlayerPrefs.SetInt("tipAdShowTimesKey" + today, 99);
+			PlayerPrefs.SetInt("showDownLoadTimesKey" + Today, 3);
+			PlayerPrefs.SetInt("tipAdShowTimesKey" + Today, 99);
 			beforeStart?.Invoke(g);
 		}, wait: 1);
 		Assert.True(game.WaitUntil(() => game.Top is UIMainMenu, 20));
 		return game;
 	}
+
+	/// <summary>The day part of the game's daily counters' keys.</summary>
+	public static string Today => DateTime.Now.ToShortDateString();
 
 	public static bool Active(string name) => Host.FindActive(name) != null;
 
