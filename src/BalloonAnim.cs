@@ -35,8 +35,8 @@ public class BalloonAnim : MonoBehaviour
     }
 
     /// <summary>
-    /// Triggered by the balloon broadcast; restarting kills running tweens and puts each balloon at
-    /// its first path point, so repeated broadcasts restart cleanly.
+    /// Triggered by the balloon broadcast; restarting kills running tweens and pending launches and
+    /// puts each balloon at its first path point, so repeated broadcasts restart cleanly.
     /// </summary>
     void Init(Callback callback)
     {
@@ -45,6 +45,7 @@ public class BalloonAnim : MonoBehaviour
         _balloon01.DOKill();
         _balloon02.DOKill();
         _balloon03.DOKill();
+        CancelInvoke();
         _balloon01.position = _balloon01MovePos[0].position;
         _balloon02.position = _balloon02MovePos[0].position;
         _balloon03.position = _balloon03MovePos[0].position;

@@ -144,10 +144,13 @@ public class FireworkAnim : MonoBehaviour
 
     {
 
+        if (_handleAble)
+        {
+            return;
+        }
+
         PlayAnim(_rocket01, _letter01);
 
-        // The pathway sprite is set even when PlayAnim ignores the tap, so a tap during a launch
-        // still changes the colour.
         _pathwayTransform.GetComponent <Image>().sprite = _redSprite;
 
     }
@@ -157,6 +160,11 @@ public class FireworkAnim : MonoBehaviour
     private void OnRecketTwoClick()
 
     {
+
+        if (_handleAble)
+        {
+            return;
+        }
 
         PlayAnim(_rocket02, _letter02);
 
@@ -169,6 +177,11 @@ public class FireworkAnim : MonoBehaviour
     private void OnRecketThreeClick()
 
     {
+
+        if (_handleAble)
+        {
+            return;
+        }
 
         PlayAnim(_rocket03, _letter03);
 

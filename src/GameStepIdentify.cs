@@ -61,8 +61,6 @@ public class GameStepIdentify : GameStepBase
         yield return LoadSoundAuido();
         yield return LoadStep();
         yield return LoadLetterAnima();
-        // If a load fails its callback never decrements the counter, so this loop and the loaders'
-        // loops keep waiting.
         while (_needLoadResCount > 0)
         {
             yield return new WaitForFixedUpdate();
@@ -96,7 +94,7 @@ public class GameStepIdentify : GameStepBase
             // Unload runs after the object is taken out of the item.
             ResourcesManager.Instance.UnLoad(item);
         }
-        else { XMDebug.LogError("加载资源失败"); }
+        else { XMDebug.LogError("加载资源失败"); _needLoadResCount--; }
     }
     private IEnumerator LoadStep()
     {
@@ -165,7 +163,7 @@ public class GameStepIdentify : GameStepBase
             _needLoadResCount--;
             ResourcesManager.Instance.UnLoad(item);
         }
-        else { XMDebug.LogError("加载资源失败"); }
+        else { XMDebug.LogError("加载资源失败"); _needLoadResCount--; }
     }
     private void LoadLetterAssetDone(AssetItem item)
     {
@@ -186,7 +184,7 @@ public class GameStepIdentify : GameStepBase
             _needLoadResCount--;
             ResourcesManager.Instance.UnLoad(item);
         }
-        else { XMDebug.LogError("加载资源失败"); }
+        else { XMDebug.LogError("加载资源失败"); _needLoadResCount--; }
     }
     public override void ReleaseAsset()
     {

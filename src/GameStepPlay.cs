@@ -121,8 +121,7 @@ public class GameStepPlay : GameStepBase
 
         yield return LoadSoundAuido();
 
-        // Waits on a counter that each load callback decreases by one; a failed load never
-        // decreases it, so preparation waits forever.
+        // Waits on a counter that each load callback, done or failed, decreases by one.
         while (_needLoadResCount > 0)
 
         {
@@ -257,6 +256,8 @@ public class GameStepPlay : GameStepBase
 
             XMDebug.LogError("加载资源失败");
 
+            _needLoadResCount--;
+
         }
 
     }
@@ -292,6 +293,8 @@ public class GameStepPlay : GameStepBase
         {
 
             XMDebug.LogError("加载资源失败");
+
+            _needLoadResCount--;
 
         }
 

@@ -146,13 +146,12 @@ public class GameStepPractice : GameStepBase {
 			step.GetComponent<RectTransform>( ).anchoredPosition = new Vector2( 0, 0 );
 			step.gameObject.SetActive( false );
 			GameObjectTool.ReplaceNameWithoutClone( step );
-			// The count only goes down on success, so a failed load leaves Prepare waiting
-			// forever.
 			_needLoadResCount--;
 			ResourcesManager.Instance.UnLoad( item );
 		}
 		else {
 			XMDebug.LogError( "加载资源失败" );
+			_needLoadResCount--;
 		}
 	}
 
@@ -173,6 +172,7 @@ public class GameStepPractice : GameStepBase {
 		}
 		else {
 			XMDebug.LogError( "加载资源失败" );
+			_needLoadResCount--;
 		}
 	}
 
@@ -347,7 +347,7 @@ public class GameStepPractice : GameStepBase {
 
 	private void PlaySoundCallBack( AudioClip clip ) {
 		AudioManager.Instance.PlaySound( GameManager.Instance.LetterAudioClip2 );
-		StartCoroutine( StartSelect( ) );
+		co_PlaySelectLetterSoundAuido = StartCoroutine( StartSelect( ) );
 	}
 
 	private IEnumerator StartSelect( ) {

@@ -324,12 +324,12 @@ public class PlayType3 : MonoBehaviour
     {
         if (GoBtn)
         {
-            // The pulse is found by this id, so the yoyo loop started in the callback must keep
-            // the same id for later kills to reach it.
+            // The pulse is found by this id, so both its tweens keep the same id for later kills
+            // to reach them.
             DOTween.Kill("ChangeGoBtnSize");
             // First eases back to full size, then loops between 1 and 0.9 with no end until
             // killed.
-            GoBtn.transform.DOScale(Vector3.one, 0.5f).OnComplete(
+            GoBtn.transform.DOScale(Vector3.one, 0.5f).SetId("ChangeGoBtnSize").OnComplete(
                 () => {
                     GoBtn.transform.DOScale(new Vector3(0.9f, 0.9f, 0.9f), 0.5f).SetLoops(-1, LoopType.Yoyo).SetId("ChangeGoBtnSize");
                 });

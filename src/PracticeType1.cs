@@ -45,7 +45,7 @@ public class PracticeType1 : PracticeTypeBase {
 	}
 
 	/// <summary>
-	/// Each new round hides the frames and shows the backgrounds again, undoing what
+	/// Each new round hides the frames and, in Chapter3, shows the backgrounds again, undoing what
 	/// PlaySelectRightAnima changed in the previous round.
 	/// </summary>
 	public override void SetProblemIndex( int index ) {
@@ -57,10 +57,10 @@ public class PracticeType1 : PracticeTypeBase {
 		if ( framePlayer2 ) {
 			framePlayer2.SetActive( false );
 		}
-		if ( SelectLetterBG1 ) {
+		if ( SelectLetterBG1 && GameManager.Instance.CurChapter == ECHAPTER.Chapter3 ) {
 			SelectLetterBG1.SetActive( true );
 		}
-		if ( SelectLetterBG2 ) {
+		if ( SelectLetterBG2 && GameManager.Instance.CurChapter == ECHAPTER.Chapter3 ) {
 			SelectLetterBG2.SetActive( true );
 		}
 	}

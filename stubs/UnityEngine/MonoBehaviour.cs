@@ -72,6 +72,11 @@ namespace UnityEngine
         {
             Engine.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
         }
+
+        public void CancelInvoke()
+        {
+            Engine.invokes.RemoveAll(i => i.owner == (object)this);
+        }
     }
 
     public class YieldInstruction { }

@@ -228,12 +228,21 @@ public sealed class LetterJobsTests
 		game.Click("BtnNextStep", 2);
 		Assert.Equal(EGAMESTEP.Play, Step);
 		Assert.Equal(EGAMESTEP.Play, ProxyGame.Instance.CurrentGameStep);
-		game.Click("BtnNextStep", 2);
+		// practice left during its opening: its hint never starts
+		bool began = false;
+		BroadcastManager.AddListener(GBroadcast.GOSTEP, () => began = true);
+		game.Click("BtnNextStep", 0);
+		Assert.True(game.WaitUntil(() => began));
+		game.Wait(1.5f);
 		Assert.Equal(EGAMESTEP.Practice, Step);
 		Assert.True(game.Find("Step3").activeSelf);
-		game.Click("BtnLastStep", 2);
+		game.Click("BtnLastStep", 0);
+		int hints = 0;
+		BroadcastManager.AddListener(EVENT.PLAY_GUIDE_ANIMATION, () => hints++);
+		game.Wait(8);
 		Assert.Equal(EGAMESTEP.Play, Step);
 		Assert.False(Active("Step3"));
+		Assert.Equal(0, hints);
 
 		game.Click("BtnLevelBack", 2);
 		game.Click("BtnHome");
