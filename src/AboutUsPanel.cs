@@ -20,15 +20,16 @@ public class AboutUsPanel : SettingChildPanelBase
         // Added on every Open and removed in Close, so repeated opens do not stack handlers.
         _btnBack.onClick.AddListener(Close);
         string appStrVersion = Application.version;
-        // The version is cut to 5 characters: "1.2.34" becomes "V1.2.3". A shorter version takes
-        // its first 3 characters plus ".0", so "1.2" becomes "V1.2.0".
-        if (appStrVersion.Length >= 5)
+        // The version keeps its first three parts: "1.2.34.5" becomes "V1.2.34". A shorter version
+        // gets ".0", so "1.2" becomes "V1.2.0".
+        string[] parts = appStrVersion.Split('.');
+        if (parts.Length >= 3)
         {
-            _appVersion.text = "V" + appStrVersion.Substring(0, 5);
+            _appVersion.text = "V" + string.Join(".", parts, 0, 3);
         }
         else
         {
-            _appVersion.text = "V" + appStrVersion.Substring(0, 3) + ".0";
+            _appVersion.text = "V" + appStrVersion + ".0";
         }
 
         RefreshTips();

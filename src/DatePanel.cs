@@ -163,7 +163,7 @@ public class DatePanel : MonoBehaviour {
         //不能选未来的日期
         if(year == _nowYear) {
             _monthList = SetList(1, _nowMonth, _monthList);
-            if(month == _nowMonth) {
+            if(month >= _nowMonth) {
                 _dayList = SetList(1, _nowDay, _dayList);
             }
         } else {

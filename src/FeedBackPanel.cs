@@ -257,15 +257,15 @@ public class FeedBackPanel : SettingChildPanelBase
     private string GetAppVersion()
     {
         string _AppVersion = Application.version;
-        // "1.2.3" gives "V1.2.3" and "1.23.4" gives "V1.23."; "1.2" gives "V1.2.0". A version
-        // shorter than 3 characters throws in Substring.
-        if (_AppVersion.Length >= 5)
+        // "1.2.3" gives "V1.2.3" and "1.23.4" gives "V1.23.4"; "1.2" gives "V1.2.0".
+        string[] parts = _AppVersion.Split('.');
+        if (parts.Length >= 3)
         {
-            _AppVersion = "V" + _AppVersion.Substring(0, 5);
+            _AppVersion = "V" + string.Join(".", parts, 0, 3);
         }
         else
         {
-            _AppVersion = "V" + _AppVersion.Substring(0, 3) + ".0";
+            _AppVersion = "V" + _AppVersion + ".0";
         }
         return _AppVersion;
     }

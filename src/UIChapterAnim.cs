@@ -23,8 +23,8 @@ public class UIChapterAnim : MonoBehaviour
         switch (ChapterIndex)
         {
             case 0:
-                // Each case checks a range of letter indices; IsLock excludes the end index, so 0
-                // to 7 checks letters 0 through 6.
+                // Each case checks a range of letter indices, both ends included: 0 to 7 checks
+                // letters 0 through 7.
                 if(IsLock(0, 7))
                     _chapter1Anim.enabled = true;
                 break;
@@ -37,7 +37,7 @@ public class UIChapterAnim : MonoBehaviour
                     _chapter3Anim.enabled = true;
                 break;
             case 3:
-                if(IsLock(22, 26))
+                if(IsLock(22, 25))
                     _chapter4Anim.enabled = true;
                 break;
         }
@@ -75,7 +75,7 @@ public class UIChapterAnim : MonoBehaviour
     /// <returns></returns>
     private bool IsLock(int start,int end)
     {
-        for(int i = start;i < end; i++)
+        for(int i = start;i <= end; i++)
         {
             bool isUnLock = ProxyPlayer.Instance.IsUnLockLetter((ELETTER)((ushort)i));
             if (!isUnLock)

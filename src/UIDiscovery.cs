@@ -155,16 +155,15 @@ public class UIDiscovery : UIBase
 
     private void Refresh()
     {
-        // Without loaded ad data the window closes at once.
-        if (ProxyNetData.Instance.DiscoveryAd == null)
+        // Without loaded ad data, or with no ad, the window closes at once.
+        if (ProxyNetData.Instance.DiscoveryAd == null || ProxyNetData.Instance.DiscoveryAd.Count == 0)
         {
             UIManager.Instance.CloseUI(this);
             return;
         }
 
         _addNewAble = true;
-        // One ad is chosen at random on each refresh; an empty list would make index 0 out of
-        // range.
+        // One ad is chosen at random on each refresh.
         int value = UnityEngine.Random.Range(0, ProxyNetData.Instance.DiscoveryAd.Count);
         adItem.Init(ProxyNetData.Instance.DiscoveryAd[value], OnCellClick);
 

@@ -249,7 +249,8 @@ public class UIDownloadApk : UIBase
 
     private void DownloadFinish(HttpHandle handele)
     {
-        if (null != handele && handele.ReadLength >= handele.TotalLength)
+        _isDownloading = false;
+        if (null != handele && handele.State == EHTTPHANDLESTATE.SUCCESS && handele.ReadLength >= handele.TotalLength)
         {
             FileInfo file = new FileInfo(FileTool.GetFullPath(Define_Path.ApkPath, handele.FileName));
             if (file.Exists)
@@ -258,12 +259,17 @@ public class UIDownloadApk : UIBase
             }
             _loadDoneKey = true;
         }
+        else
+        {
+            ShowNoneNetworkTipWindow();
+        }
     }
 
     private void CheckLoadDone()
     {
         if (_loadDoneKey == true)
         {
+            _loadDoneKey = false;
             VerUpInfo ver = ProxyNetData.Instance.verUpInfo;
             string apkPath = FileTool.GetFullPath(Define_Path.ApkPath, ver.Version + ".apk");
             InstallApk(apkPath);

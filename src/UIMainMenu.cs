@@ -120,9 +120,9 @@ public class UIMainMenu : UIBase {
     private void PlaySceneAnima()
     {
         // SetLoops(-1, Yoyo) runs forever, fading to the target colour and back every 2 seconds.
-        Stars1.DOColor(new Color(228,228,228,0),2f)
+        Stars1.DOColor(new Color(228 / 255f, 228 / 255f, 228 / 255f, 0),2f)
             .SetLoops(-1, LoopType.Yoyo);
-        Stars2.DOColor(new Color(228, 228, 228, 0), 2f)
+        Stars2.DOColor(new Color(228 / 255f, 228 / 255f, 228 / 255f, 0), 2f)
             .SetLoops(-1, LoopType.Yoyo);
         // The play button pulses between its scene scale and 0.9 every 1.5 seconds, with no end.
         PlayGameBtn.transform.DOScale(new Vector3(0.9f, 0.9f, 0.9f),1.5f)

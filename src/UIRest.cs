@@ -39,6 +39,7 @@ public class UIRest : UIBase, IPointerClickHandler
 	public override void OnVisible() {
 	    base.OnVisible();
         _enableTime = System.DateTime.Now;
+        _restTime = 300;
         PlayAnim();
         AudioManager.Instance.PushMusic();
         AudioManager.Instance.PlaySound(_audioNode, false, 1, PlayBGM);
@@ -50,6 +51,8 @@ public class UIRest : UIBase, IPointerClickHandler
 	
 	public override void OnStop() {
 	    base.OnStop();
+        _noteTransform.DOKill();
+        _noteTransform.GetComponent<Image>().DOKill();
         AudioManager.Instance.StopSound();
         AudioManager.Instance.PlayMusic();
         BroadcastManager.Broadcast((ushort) EBROADCAST.ChangeScreenState, true);

@@ -52,7 +52,7 @@ public class UIStepResult: UIBase
     }
 
     /// <summary>
-    /// Listeners, coroutines and preloaded audio data are all released here, so reopening the
+    /// Listeners, coroutines, the card's flip and preloaded audio data are all released here, so reopening the
     /// screen starts clean.
     /// </summary>
     public override void OnDestroy()
@@ -64,6 +64,7 @@ public class UIStepResult: UIBase
         RePlayBtn.onClick.RemoveListener(RePlay);
         MagicCardBtn.onClick.RemoveListener(OpenMagicCard);
         shareBtn.onClick.RemoveListener(OpenShare);
+        MagicCard.DOKill();
         if (CutDown_co != null)
         {
             StopCoroutine(CutDown_co);

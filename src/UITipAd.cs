@@ -145,7 +145,7 @@ public class UITipAd : UIBase
 
                     // The advert closes itself after PopAdInfo.time seconds unless it is tapped
                     // first.
-                    StartCoroutine(CloseAd(ProxyNetData.Instance.PopAdInfo.time));
+                    StartCoroutine("CloseAd", ProxyNetData.Instance.PopAdInfo.time);
                 }
                 else
                 {

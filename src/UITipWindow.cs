@@ -115,7 +115,7 @@ public class UITipWindow : UIBase
             BG.SetNativeSize();
             _mainTips.transform.localPosition -= new Vector3(0, 85, 0);
             _minorTips[0].transform.localPosition -= new Vector3(0, 85, 0);
-            _minorTips[1].transform.localPosition -= new Vector3(0, 85, 0);
+            if (_minorTips.Length > 1) _minorTips[1].transform.localPosition -= new Vector3(0, 85, 0);
             _btnSubmit.transform.localPosition -= new Vector3(0, 100, 0);
             _btnCancel.transform.localPosition -= new Vector3(0, 100, 0);
             _btnClose.gameObject.SetActive(false);
@@ -124,7 +124,7 @@ public class UITipWindow : UIBase
         if (isCenter)
         {
             _minorTips[0].alignment = TextAnchor.MiddleCenter;
-            _minorTips[1].alignment = TextAnchor.MiddleCenter;
+            if (_minorTips.Length > 1) _minorTips[1].alignment = TextAnchor.MiddleCenter;
         }
     }
 

@@ -85,12 +85,20 @@ public sealed class LetterJobsTests
 	[Fact]
 	public void LevelSelectToursOnceMovesAndWrapsChaptersAndOpensItsScreens()
 	{
-		// the letter song's drum guide already seen, so that back closes it
-		using TestGame game = BootToMenu(beforeStart: g => PlayerPrefs.SetInt(GuideForLetterSong.GUIDE, 1));
+		// the letter song's drum guide already seen, so that back closes it; the first chapter's
+		// letters learned but its last, the last chapter's all learned
+		using TestGame game = BootToMenu(beforeStart: g =>
+		{
+			PlayerPrefs.SetInt(GuideForLetterSong.GUIDE, 1);
+			foreach (char letter in "ABCDEFGWXYZ")
+				PlayerPrefs.SetInt("LetterLearn" + letter, 1);
+		});
+		Func<string, bool> animates = name => game.Find(name).GetComponent<FramePlayer>().enabled;
 		game.Click("BtnPlay");
 		Assert.True(game.Find("Mask").activeSelf);
 		game.Wait(8);
 		Assert.False(Active("Mask"));
+		Assert.False(animates("Chapter1Anim"));
 		Assert.Equal(0, PlayerPrefs.GetInt("SummaryPage"));
 		float center = game.Find("CenterPos").transform.localPosition.x;
 		Func<string, float> x = name => game.Find(name).transform.localPosition.x;
@@ -100,6 +108,7 @@ public sealed class LetterJobsTests
 		game.Click("BtnLastChapter");
 		game.Click("BtnLastChapter");
 		Assert.Equal(center, x("Chapter4"), 1);
+		Assert.True(animates("Chapter4Anim"));
 		game.Click("BtnNextChapter");
 		Assert.Equal(center, x("Chapter1"), 1);
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -98,6 +99,12 @@ public sealed class NetworkJobsTests : IDisposable
 
 		game.Click("NewsItem1");
 		Assert.Contains("ShowWebView(" + TestGame.ServerUrl + "/page/news1, 怎样陪孩子认字母)", Log);
+
+		// no ad in the list: the screen closes
+		game.Back(2);
+		ProxyNetData.Instance.DiscoveryAd.Clear();
+		game.Click("BtnNews", 2);
+		Assert.Null(game.Screen<UIDiscovery>());
 	}
 
 	[Fact]
@@ -181,8 +188,11 @@ public sealed class NetworkJobsTests : IDisposable
 			game.Back();
 			Assert.True(game.Top is UITipWindow);
 
+			int logged = Log.Length;
 			game.Click("BtnTipOk", 2);
 			Assert.True(game.WaitUntil(() => Log.Contains("InstallApk(")));
+			game.Wait(1);
+			Assert.Single(Regex.Matches(Log.Substring(logged), @"InstallApk\("));
 			Assert.True(game.Top is UIDownloadApk);
 			Assert.Equal("100%", game.Text("ProgressValue"));
 			Assert.Null(game.Screen<UIMainMenu>());
@@ -209,6 +219,15 @@ public sealed class NetworkJobsTests : IDisposable
 			Assert.Equal("流量提醒", game.Text("MainTips"));
 			game.Click("BtnTipOk", 2);
 			Assert.True(game.WaitUntil(() => Log.Contains("InstallApk(" + ApkPath(game) + ")")));
+		}
+		// a download that fails says so and installs nothing
+		using (TestGame game = TestGame.Boot(server: true))
+		{
+			Assert.True(game.WaitUntil(() => game.Top is UITipWindow, 20));
+			ProxyNetData.Instance.verUpInfo.URL = TestGame.ServerUrl + "/files/missing.apk";
+			game.Click("BtnTipOk");
+			Assert.True(game.WaitUntil(() => game.Top is UITipWindow));
+			Assert.Equal("更新不成功，请检查网络是否正常哦~", game.Text("MainTips"));
 		}
 	}
 

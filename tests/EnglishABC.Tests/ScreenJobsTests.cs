@@ -342,5 +342,16 @@ public sealed class ScreenJobsTests
 		game.Click("BtnDateOk");
 		DateTime now = DateTime.Now;
 		Assert.Equal(now.Year + "-" + now.Month + "-" + now.Day, ProxyPlayer.Instance.BabyDataList[1]);
+
+		// last year's December, then back to this year: this month, up to today
+		game.Click("BtnBirthday");
+		game.Drag("YearWheel", 0, -DatePanel._offset);
+		game.Drag("MonthWheel", 0, DatePanel._offset * 12);
+		game.Drag("DayWheel", 0, DatePanel._offset * 31);
+		game.Drag("YearWheel", 0, DatePanel._offset);
+		game.Wait(1);
+		Assert.Equal(now.Day, game.Find("DayWheel").transform.Find("Content").childCount);
+		game.Click("BtnDateOk");
+		Assert.Equal(now.Year + "-" + now.Month + "-" + now.Day, ProxyPlayer.Instance.BabyDataList[1]);
 	}
 }
