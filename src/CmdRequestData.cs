@@ -169,14 +169,14 @@ public static class CmdRequestData
 				info.VideoURL = hash["video"] as string;
                 string ptime = hash["show_time"] as string;
                 float time =1;
-                // TryParse sets its out value to 0 on failure, so a missing or bad show_time gives
-                // 0, not the initial 1.
-                float.TryParse(ptime, out time);
+                // TryParse sets its out value to 0 on failure, so a missing or bad show_time is given
+                // the default 1 again.
+                if (!float.TryParse(ptime, out time)) time = 1;
                 info.time = time;
                 string ppnum = hash["daily_show_number"] as string;
                 int pnum =1;
-                // Likewise a bad daily_show_number yields 0, not 1.
-                int.TryParse(ppnum, out pnum);
+                // Likewise a bad daily_show_number gives 1.
+                if (!int.TryParse(ppnum, out pnum)) pnum = 1;
                 info.number = pnum;
                 ProxyNetData.Instance.PopAdInfo = info;
 				info.GetPic(null);
@@ -366,10 +366,10 @@ public static class CmdRequestData
                 {
                     if (hash.ContainsKey("result"))
                     {
-                        state = true;
                         // The out value is replaced by the inner "result" object; if that is not a
-                        // Hashtable, hash becomes null while true is still returned.
+                        // Hashtable, hash becomes null and false is returned.
                         hash = hash["result"] as Hashtable;
+                        state = hash != null;
                     }
                 }
             }
@@ -419,7 +419,8 @@ public static class CmdRequestData
     {
         if (s != null)
         {
-            string ss = System.Text.RegularExpressions.Regex.Replace(s, @"\\u([0-9a-f]{4})", m => System.Convert.ToChar(System.Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
+            // An escaped quote or backslash stays escaped, so the JSON around it still parses.
+            string ss = System.Text.RegularExpressions.Regex.Replace(s, @"\\u([0-9a-f]{4})", m => m.Groups[1].Value == "0022" || m.Groups[1].Value == "005c" ? m.Value : System.Convert.ToChar(System.Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
             System.Console.WriteLine(ss);
             return ss;
         }

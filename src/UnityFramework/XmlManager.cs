@@ -44,7 +44,7 @@ namespace UnityFramework
         /// </summary>
         public IEnumerator WaitParseXml(Callback<float> progress)
         {
-            float count = 1f;
+            float count = 2f;
             int progressVal = 0;
 
             _shapeData = new ShapeXToData();
