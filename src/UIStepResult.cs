@@ -52,8 +52,8 @@ public class UIStepResult: UIBase
     }
 
     /// <summary>
-    /// Listeners, coroutines, the card's flip and preloaded audio data are all released here, so reopening the
-    /// screen starts clean.
+    /// Listeners, coroutines, the card's flip and preloaded audio data are all released here, so
+    /// reopening the screen starts clean.
     /// </summary>
     public override void OnDestroy()
     {
