@@ -24,9 +24,9 @@ public static class AllLetter
                 {
                     Id = i,
                     Letter = letter,
-                    BelongChapter = i < 8 ? ECHAPTER.Chapter1
-                        : i < 15 ? ECHAPTER.Chapter2
-                        : i < 22 ? ECHAPTER.Chapter3
+                    BelongChapter = letter < ELETTER.I ? ECHAPTER.Chapter1
+                        : letter < ELETTER.P ? ECHAPTER.Chapter2
+                        : letter < ELETTER.W ? ECHAPTER.Chapter3
                         : ECHAPTER.Chapter4,
                     IsLearn = PlayerPrefs.GetInt(LearnKey + letter) == 1,
                 });
@@ -48,7 +48,7 @@ public static class AllLetter
     /// <summary>
     /// Marks the letter learned and saves it.
     /// </summary>
-    public static void LockLetter(ELETTER letter)
+    public static void UnLockLetter(ELETTER letter)
     {
         SetLearn(GetLetterData(letter), true);
         PlayerPrefs.Save();

@@ -302,17 +302,17 @@ public static class CmdRequestData
 				ProxyNetData.Instance.NavigationInited = true;
 				Navigation info = new Navigation ();
 
-				string dshint = hash["dong_hua_cheng"] as string;
+				string animCity = hash["dong_hua_cheng"] as string;
 				string discovery = hash["discovery"] as string;
 				string navapprecommend = hash["parent_center_app_rec"] as string;
-				string parentPopup = hash["app_popup_rec"] as string;
+				string appPopup = hash["app_popup_rec"] as string;
 
 				// Each flag is on only when the server sends the string "1"; a missing key throws
 				// on the null string.
-				info.AnimCityShow = dshint.ToString () ==  "1";
+				info.AnimCityShow = animCity.ToString () ==  "1";
 				info.DiscoveryShow = discovery.ToString () ==  "1";
 				info.ParentCenterAppShow = navapprecommend.ToString () ==  "1";
-				info.MoreAppShow = parentPopup.ToString() == "1";
+				info.MoreAppShow = appPopup.ToString() == "1";
 				ProxyNetData.Instance.navigation = info;
 			}
 			
@@ -377,7 +377,7 @@ public static class CmdRequestData
         }
         catch (System.Exception e)
         {
-            Debug.LogError((e.Message).ToString());
+            Debug.LogError(e.Message);
             state = false;
             return state;
         }
@@ -408,7 +408,7 @@ public static class CmdRequestData
         }
         catch (System.Exception e)
         {
-            Debug.LogError((e.Message).ToString());
+            Debug.LogError(e.Message);
             state = false;
             return state;
         }

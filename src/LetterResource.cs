@@ -25,7 +25,7 @@ public class LetterResourceCatch
 {
     private static LetterResourceCatch _instance;
 
-    private readonly Dictionary<ELETTER, LetterResource> _catch = new Dictionary<ELETTER, LetterResource>();
+    private readonly Dictionary<ELETTER, LetterResource> _cache = new Dictionary<ELETTER, LetterResource>();
 
     public static LetterResourceCatch Instance
     {
@@ -42,7 +42,7 @@ public class LetterResourceCatch
     public void GetLetterResource(ELETTER letter, Callback<LetterResource> onLoaded)
     {
         LetterResource res;
-        if (!_catch.TryGetValue(letter, out res))
+        if (!_cache.TryGetValue(letter, out res))
         {
             string texture = "uitexture/letter/" + letter.ToString().ToLower() + "/";
             string sound = "sounds/letter/" + letter.ToString().ToLower() + "/";
@@ -58,7 +58,7 @@ public class LetterResourceCatch
                 WordAudioClip1 = Resources.Load<AudioClip>(sound + "word1"),
                 WordAudioClip2 = Resources.Load<AudioClip>(sound + "word2"),
             };
-            _catch[letter] = res;
+            _cache[letter] = res;
         }
         onLoaded(res);
     }

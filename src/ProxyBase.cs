@@ -5,7 +5,7 @@ using UnityFramework;
 public class ProxyBase : IDisposable
 {
     protected EPROXYTYPE _proxyType;
-    protected bool _addListener;
+    protected bool _listenerAdded;
 
     private ProxyBase()
     {
@@ -27,28 +27,28 @@ public class ProxyBase : IDisposable
 
     protected virtual void Init()
     {
-        AddListenering();
+        AddListenerOnce();
     }
 
     public virtual void Update()
     {
     }
 
-    private void AddListenering()
+    private void AddListenerOnce()
     {
-        if (!_addListener)
+        if (!_listenerAdded)
         {
             AddListener();
-            _addListener = true;
+            _listenerAdded = true;
         }
     }
 
-    private void RemoveListenering()
+    private void RemoveListenerOnce()
     {
-        if (_addListener)
+        if (_listenerAdded)
         {
             ReleaseListener();
-            _addListener = false;
+            _listenerAdded = false;
         }
     }
 
@@ -63,7 +63,7 @@ public class ProxyBase : IDisposable
 
     protected virtual void End()
     {
-        RemoveListenering();
+        RemoveListenerOnce();
     }
 
     public void Dispose()

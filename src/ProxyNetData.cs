@@ -137,9 +137,9 @@ public class ProxyNetData : ProxyBase
             url = HttpHandle.AddVersionSuffix(url);
             NetworkManager.Instance.HttpStrAction(url, CmdRequestData.DecodeDiscover);
 
-            string url2 = ConfigManager.Instance.HttpURLHead + "ac=discoveryList";
-            url2 = HttpHandle.AddVersionSuffix(url2);
-            NetworkManager.Instance.HttpStrAction(url2, CmdRequestData.DecodeDiscoverList);
+            string listUrl = ConfigManager.Instance.HttpURLHead + "ac=discoveryList";
+            listUrl = HttpHandle.AddVersionSuffix(listUrl);
+            NetworkManager.Instance.HttpStrAction(listUrl, CmdRequestData.DecodeDiscoverList);
         }
     }
 
@@ -241,32 +241,30 @@ public class ProxyNetData : ProxyBase
 
     private bool CheckDailyUpdate()
     {
-        bool daliyUpdateDone = true;
-        var dateTime = DateTime.Now;
-        string isoDateTimeOffset = dateTime.ToString("yyyy-MM-dd");
+        bool dailyUpdateDone = true;
+        string today = DateTime.Now.ToString("yyyy-MM-dd");
 
         if (PlayerPrefs.HasKey(DailySaveKey))
         {
             string dailyUpdateDate = PlayerPrefs.GetString(DailySaveKey);
-            if (!dailyUpdateDate.Equals(isoDateTimeOffset))
+            if (!dailyUpdateDate.Equals(today))
             {
-                daliyUpdateDone = false;
+                dailyUpdateDone = false;
             }
         }
         else
         {
-            daliyUpdateDone = false;
+            dailyUpdateDone = false;
         }
 
-       return daliyUpdateDone;
+       return dailyUpdateDone;
     }
 
     private void SaveDailyUpdate()
     {
-        var dateTime = DateTime.Now;
-        string isoDateTimeOffset = dateTime.ToString("yyyy-MM-dd");
+        string today = DateTime.Now.ToString("yyyy-MM-dd");
 
-        PlayerPrefs.SetString(DailySaveKey, isoDateTimeOffset);
+        PlayerPrefs.SetString(DailySaveKey, today);
         PlayerPrefs.Save();
     }
 

@@ -93,8 +93,7 @@ public class ProxyPlayer : ProxyBase
     {
         if (PlayerPrefs.HasKey(_restTimeKey))
         {
-            int value = PlayerPrefs.GetInt(_restTimeKey);
-            _restTime = value;
+            _restTime = PlayerPrefs.GetInt(_restTimeKey);
         }
         else
         {
@@ -184,7 +183,7 @@ public class ProxyPlayer : ProxyBase
 
 	/// <summary>
 	/// Duplicates by letter are ignored. A letter that is added is also passed to
-	/// AllLetter.LockLetter.
+	/// AllLetter.UnLockLetter.
 	/// </summary>
 	public void AddUnLockLetterData(LetterData letterData)
 	{
@@ -201,7 +200,7 @@ public class ProxyPlayer : ProxyBase
 		{
 			XMDebug.Log ("添加解锁字母",letterData.Letter);
 			UnLockLetter.Add(letterData);
-			AllLetter.LockLetter (letterData.Letter);
+			AllLetter.UnLockLetter (letterData.Letter);
 		}
 	}
 
@@ -314,8 +313,7 @@ public class ProxyPlayer : ProxyBase
 	{
 		// Position data is indexed by the enum value, so Data must hold one entry per ELETTER in
 		// enum order.
-		LetterPos result = GetAllLetterPosData ().Data [(int)eLETTER];
-		return result;
+		return GetAllLetterPosData ().Data [(int)eLETTER];
 	}
 
 	#endregion

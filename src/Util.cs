@@ -69,7 +69,7 @@ public class Util
         get
         {
             // The folder name is always lowercase "englishabc".
-            string game = "EnglishABC".ToLower();
+            string game = AppConst.AppName.ToLower();
             if (Application.isMobilePlatform)
             {
                 return Application.persistentDataPath + "/" + game + "/";
@@ -97,7 +97,7 @@ public class Util
     {
         if (Application.isEditor)
         {
-            return "file://" + System.Environment.CurrentDirectory.Replace("\\", "/") + "/Assets/StreamingAssets/";
+            return "file://" + System.Environment.CurrentDirectory.Replace("\\", "/") + "/Assets/" + AppConst.AssetDir + "/";
         }
         else if (Application.isMobilePlatform || Application.isConsolePlatform)
         {

@@ -178,7 +178,7 @@ public sealed class ScreenJobsTests
 	public void MagicCardsTurnPagesFlipLearnedCardsLockTheOthersAndJumpToALetter()
 	{
 		using TestGame game = BootToMenu();
-		AllLetter.LockLetter(ELETTER.B);
+		AllLetter.UnLockLetter(ELETTER.B);
 		game.Click("BtnMagicCard");
 		Host.Click(game.Find("CardA"));
 		Assert.True(Started("CardLocked"));
