@@ -72,12 +72,12 @@ public class BalloonAnim : MonoBehaviour
     {
         trans.GetComponent<FramePlayer>().enabled = true;
         // Each path point list needs at least one entry; Init reads index 0.
-        Vector3[] dataArray = new Vector3[pos.Count];
+        Vector3[] path = new Vector3[pos.Count];
         for (int i = 0; i < pos.Count; i++)
         {
-            dataArray[i] = pos[i].position;
+            path[i] = pos[i].position;
         }
-        trans.DOPath(dataArray, _duration).OnComplete(() => DoPathCDone(trans));
+        trans.DOPath(path, _duration).OnComplete(() => DoPathCDone(trans));
     }
     void DoPathCDone(Transform trans)
     {

@@ -52,7 +52,7 @@ public class FireworkAnim : MonoBehaviour
 
     RectTransform _curRectTransform;
 
-    RawImage _cuRawImage;
+    RawImage _curRawImage;
 
 
 
@@ -91,11 +91,11 @@ public class FireworkAnim : MonoBehaviour
 
     {
 
-        _btnRocket01.onClick.AddListener(OnRecketOneClick);
+        _btnRocket01.onClick.AddListener(OnRocketOneClick);
 
-        _btnRocket02.onClick.AddListener(OnRecketTwoClick);
+        _btnRocket02.onClick.AddListener(OnRocketTwoClick);
 
-        _btnRocket03.onClick.AddListener(OnRecketThreeClick);
+        _btnRocket03.onClick.AddListener(OnRocketThreeClick);
 
         BroadcastManager.AddListener <Callback <GameObject> > ((ushort)ECustomDefine.CUSTOMEVENTTYPE_PLAYFIREWORKANIM, Init);
 
@@ -107,11 +107,11 @@ public class FireworkAnim : MonoBehaviour
 
     {
 
-        _btnRocket01.onClick.RemoveListener(OnRecketOneClick);
+        _btnRocket01.onClick.RemoveListener(OnRocketOneClick);
 
-        _btnRocket02.onClick.RemoveListener(OnRecketTwoClick);
+        _btnRocket02.onClick.RemoveListener(OnRocketTwoClick);
 
-        _btnRocket03.onClick.RemoveListener(OnRecketThreeClick);
+        _btnRocket03.onClick.RemoveListener(OnRocketThreeClick);
 
         BroadcastManager.RemoveListener <Callback <GameObject> > ((ushort)ECustomDefine.CUSTOMEVENTTYPE_PLAYFIREWORKANIM, Init);
 
@@ -140,7 +140,7 @@ public class FireworkAnim : MonoBehaviour
 
 
 
-    private void OnRecketOneClick()
+    private void OnRocketOneClick()
 
     {
 
@@ -157,7 +157,7 @@ public class FireworkAnim : MonoBehaviour
 
 
 
-    private void OnRecketTwoClick()
+    private void OnRocketTwoClick()
 
     {
 
@@ -174,7 +174,7 @@ public class FireworkAnim : MonoBehaviour
 
 
 
-    private void OnRecketThreeClick()
+    private void OnRocketThreeClick()
 
     {
 
@@ -207,7 +207,7 @@ public class FireworkAnim : MonoBehaviour
 
         _curRectTransform = rect;
 
-        _cuRawImage = image;
+        _curRawImage = image;
 
         _frameAnimationController = rect.GetComponent <FrameAnimationController> ();
 
@@ -226,7 +226,7 @@ public class FireworkAnim : MonoBehaviour
 
         _frameAnimationController.ChangeAnimation(ANIMATIONTYPE.Idle);
 
-        _cuRawImage.gameObject.SetActive(false);
+        _curRawImage.gameObject.SetActive(false);
 
         // Rises to a little below mid-screen: with a screen height of 1080, y at 100 and a rocket
         // height of 200, the distance is 540 − 100 − 40 = 400.
@@ -266,7 +266,7 @@ public class FireworkAnim : MonoBehaviour
         // full second.
         CancelInvoke("HideLetter");
 
-        _letter.texture = _cuRawImage.texture;
+        _letter.texture = _curRawImage.texture;
 
         _handleAble = false;
 

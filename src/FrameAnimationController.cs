@@ -69,16 +69,10 @@ public class FrameAnimationController : MonoBehaviour
             return;
         }
 
-        int targetid = aniid;
-        if (!AnimationMap.ContainsKey(targetid))
-        {
-            targetid = aniid;
-        }
-
         // Unknown types are ignored and the current animation keeps playing.
-        if (AnimationMap.ContainsKey(targetid))
+        if (AnimationMap.ContainsKey(aniid))
         {
-            AnimationGroup ag = AnimationMap[targetid];
+            AnimationGroup ag = AnimationMap[aniid];
             mWaitAniTp = (ANIMATIONTYPE)(ushort)aniid;
             mCurrType = (ANIMATIONTYPE)(ushort)aniid;
             // Keeps the object active after a finite play ends.

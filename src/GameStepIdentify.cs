@@ -127,8 +127,6 @@ public class GameStepIdentify : GameStepBase
             GameObject.Destroy(LetterAnimaObj.gameObject);
             LetterAnimaObj = null;
         }
-        int chapter = (ushort)GameManager.Instance.CurChapter;
-        chapter += 1;
         ELETTER letter = GameManager.Instance.CurLetterData.Letter;
         // Both bundle and asset names are lowercased, e.g. letter A gives "lettersanima/a" and
         // "lettera".

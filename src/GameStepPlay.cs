@@ -46,7 +46,7 @@ public class GameStepPlay : GameStepBase
 
         // Types 1 and 2 start the repeating guide hint; type 3 only plays the opening voice
         // prompt.
-        if ((ushort)GameStepControl.Instance.EshowType == (ushort)ESHOWTYPE.Type1)
+        if (GameStepControl.Instance.EshowType == ESHOWTYPE.Type1)
 
         {
 

@@ -137,8 +137,8 @@ public class GameStepPractice : GameStepBase {
 	/// <param name="item"></param>
 	private void LoadStepAssetDone( AssetItem item ) {
 		if ( item.AssetStage == EASSETSTAGE.COMPLETE ) {
-			GameObject original = ( GameObject ) item.AssetObjectDic[item.AssetNameList[0]];
-			step = Instantiate( original ).transform;
+			GameObject prefab = ( GameObject ) item.AssetObjectDic[item.AssetNameList[0]];
+			step = Instantiate( prefab ).transform;
 			step.SetParent( this.transform );
 			step.localPosition = Vector3.zero;
 			step.localScale = Vector3.one;
@@ -274,9 +274,8 @@ public class GameStepPractice : GameStepBase {
 					AudioManager.Instance.PlaySound( SoundAuido[9], true );
 				}
 				else if ( GameManager.Instance.CurChapter == ECHAPTER.Chapter2 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type3 ) {
-					// In this chapter and type, the extra clip plays only on the last round (index
-					// 2).
-					if ( CurProblemIndex == 2 ) {
+					// In this chapter and type, the extra clip plays only on the last round.
+					if ( CurProblemIndex == ProblemCount - 1 ) {
 						AudioManager.Instance.PlaySound( SoundAuido[8], true );
 					}
 				}

@@ -81,7 +81,7 @@ public class MagicWordCardItem : MonoBehaviour
     {
         // Sent once per card, loaded or not. The gallery counts these messages to know when every
         // card is ready.
-        BroadcastManager.Broadcast(MagicWordMgs.LoadFish);
+        BroadcastManager.Broadcast(MagicWordMgs.LoadFinish);
 
         if (!_isLearn)
         {

@@ -20,9 +20,9 @@ public class PlayType1 : MonoBehaviour
     private RawImage[] iconSprite;
 
     //帧动画处理
-    private bool _animHandelAble;
+    private bool _animLocked;
     // UI处理
-    protected bool _letterHandelAble;
+    protected bool _letterLocked;
     // 移动路径
     [SerializeField]
     private List<Transform> movePos;
@@ -115,7 +115,7 @@ public class PlayType1 : MonoBehaviour
             // SpNum counts every array slot, so each card must later reach ClickCallBack exactly
             // once or ActivityFinish never fires.
             SpNum++;
-            if ((ECHAPTER)GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
+            if (GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
             {
                 // In Chapter1 Type2 a tap hides the grandparent, so it has to be turned back on
                 // here.
@@ -140,7 +140,7 @@ public class PlayType1 : MonoBehaviour
         for (int i = 0; i < lowerSprite.Length; i++)
         {
             SpNum++;
-            if ((ECHAPTER)GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
+            if (GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
             {
                 lowerSprite[i].transform.parent.parent.gameObject.SetActive(true);
             }
@@ -159,7 +159,7 @@ public class PlayType1 : MonoBehaviour
         for (int i = 0; i < iconSprite.Length; i++)
         {
             SpNum++;
-            if ((ECHAPTER)GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
+            if (GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
             {
                 iconSprite[i].transform.parent.parent.gameObject.SetActive(true);
             }
@@ -180,16 +180,16 @@ public class PlayType1 : MonoBehaviour
     }
 
     /// <summary>
-    /// Only one tap is handled at a time. _letterHandelAble stays true until ClickCallBack clears
+    /// Only one tap is handled at a time. _letterLocked stays true until ClickCallBack clears
     /// it after the shake.
     /// </summary>
     private void ClickSpr(RawImage btn, AudioClip clip)
     {
-        if (_letterHandelAble)
+        if (_letterLocked)
         {
             return;
         }
-        _letterHandelAble = true;
+        _letterLocked = true;
         AudioManager.Instance.PlaySound(clip);
         //通知元素锁死所有特效
         BroadcastManager.Broadcast(BroadcastType.LockEffect);
@@ -204,11 +204,11 @@ public class PlayType1 : MonoBehaviour
         // Which object to hide depends on the layout. Type1 hides only the image, Chapter1 Type2
         // the grandparent group, and any other case the button parent.
         GameObject hideObj = null;
-        if ((ESHOWTYPE)GameStepControl.Instance.EshowType == ESHOWTYPE.Type1)
+        if (GameStepControl.Instance.EshowType == ESHOWTYPE.Type1)
         {
             hideObj = btn.gameObject;
         }
-        else if ((ECHAPTER)GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
+        else if (GameManager.Instance.CurChapter == ECHAPTER.Chapter1 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
         {
             hideObj = btn.transform.parent.parent.gameObject;
         }
@@ -233,7 +233,7 @@ public class PlayType1 : MonoBehaviour
     public virtual void ClickCallBack(GameObject go)
     {
         go.SetActive(false);
-        _letterHandelAble = false;
+        _letterLocked = false;
         SpNum--;
         if (SpNum <= 0)
         {
@@ -275,18 +275,18 @@ public class PlayType1 : MonoBehaviour
     /// </summary>
     public void PlayAnima()
     {
-        if (_animHandelAble)
+        if (_animLocked)
         {
             return;
         }
-        _animHandelAble = true;
+        _animLocked = true;
         type = _curAnimType;
 
         if (animationController)
         {
             animationController.ChangeAnimation(ANIMATIONTYPE.SHIJIAN, PlayAnimaEnd);
 
-            if ((ECHAPTER)GameManager.Instance.CurChapter == ECHAPTER.Chapter4 && (ESHOWTYPE)GameStepControl.Instance.EshowType == ESHOWTYPE.Type1)
+            if (GameManager.Instance.CurChapter == ECHAPTER.Chapter4 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type1)
             {
                 BroadcastManager.Broadcast<float>(BroadcastType.MidAnimaPlay, animationController.player.animLength);
             }
@@ -294,30 +294,30 @@ public class PlayType1 : MonoBehaviour
         }
         if (movePos.Count > 0)
         {
-            Vector3[] vector3 = new Vector3[movePos.Count];
+            Vector3[] path = new Vector3[movePos.Count];
             for (int i = 0; i < movePos.Count; i++)
             {
-                vector3[i] = movePos[i].position;
+                path[i] = movePos[i].position;
             }
             if (animationController)
             {
                 // The path lasts as long as the frame animation, so movement and frames end
                 // together.
-                animationController.player.transform.DOPath(vector3, animationController.player.animLength);
+                animationController.player.transform.DOPath(path, animationController.player.animLength);
             }
         }
     }
 
     public void PlayAnimaEnd()
     {
-        _animHandelAble = false;
-        if ((ECHAPTER)GameManager.Instance.CurChapter == ECHAPTER.Chapter2 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
+        _animLocked = false;
+        if (GameManager.Instance.CurChapter == ECHAPTER.Chapter2 && GameStepControl.Instance.EshowType == ESHOWTYPE.Type2)
         {
             // In Chapter2 Type2 taps stay locked until the listener runs the callback.
-            _animHandelAble = true;
+            _animLocked = true;
             BroadcastManager.Broadcast<Callback>(BroadcastType.UpgradeCarFinish, () =>
             {
-                _animHandelAble = false;
+                _animLocked = false;
             });
         }
         switch (type)

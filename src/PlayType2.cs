@@ -152,14 +152,14 @@ public class PlayType2 : PlayType1
         }
     }
 
-    private void PlayAnima(GameObject gruop)
+    private void PlayAnima(GameObject group)
     {
         // Taps are locked until the entrance animation callback clears the flag. When a group has
         // several children, the first one to finish unlocks taps.
-        _letterHandelAble = true;
-        for (int i = 0; i < gruop.transform.childCount; i++)
+        _letterLocked = true;
+        for (int i = 0; i < group.transform.childCount; i++)
         {
-            var go = gruop.transform.GetChild(i);
+            var go = group.transform.GetChild(i);
             go.gameObject.SetActive(true);
             // The first run stores each child's layout position, and later runs restore it before
             // animating. The index matches StartPos, so a group may have at most three children. A
@@ -209,7 +209,7 @@ public class PlayType2 : PlayType1
 
     private void Chapter1AnimaEnd(Transform tf)
     {
-        _letterHandelAble = false;
+        _letterLocked = false;
     }
 
     private void Chapter2Anima(Transform tf, Vector3 endPos)
@@ -226,7 +226,7 @@ public class PlayType2 : PlayType1
 
     private void Chapter2AnimaEnd(Transform tf)
     {
-        _letterHandelAble = false;
+        _letterLocked = false;
     }
 
     private void Chapter3Anima()
@@ -238,7 +238,7 @@ public class PlayType2 : PlayType1
 
     private void Chapter3AnimaEnd()
     {
-        _letterHandelAble = false;
+        _letterLocked = false;
     }
 
     private void Chapter4Anima(Transform tf)
@@ -261,7 +261,7 @@ public class PlayType2 : PlayType1
         {
             anim._handleAble = false;
         }
-        _letterHandelAble = false;
+        _letterLocked = false;
         // The first child of the card must hold a RawImage, which is shown once the card has
         // arrived.
         tf.GetChild(0).GetComponent<RawImage>().enabled = true;

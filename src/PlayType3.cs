@@ -46,9 +46,9 @@ public class PlayType3 : MonoBehaviour
 
     private bool isPlaying;
 
-    private bool _hanldAble; // 播放动画时禁用
+    private bool _animLocked; // 播放动画时禁用
 
-    private Vector3 _curVector3; // 保存角色的初始位置
+    private Vector3 _startPos; // 保存角色的初始位置
 
     /// <summary>
     /// Seconds of walk animation left after the latest tap; each tap resets it to 1.
@@ -63,7 +63,7 @@ public class PlayType3 : MonoBehaviour
         BroadcastManager.Broadcast(BroadCastId.StepPlay_ChangeBg, BgIndex);
         // Stored before any tween runs so Init can put the character back at its starting spot on
         // replay.
-        _curVector3 = animationController.transform.position;
+        _startPos = animationController.transform.position;
         GoBtn.onClick.AddListener(ClickGO);
         GoBtn.GetComponent<RepeatButton>().onPress.AddListener(LongPress);
         GoBtn.GetComponent<RepeatButton>().onRelease.AddListener(
@@ -117,21 +117,21 @@ public class PlayType3 : MonoBehaviour
         isPress = false;
         letterMoving = false;
         fTimeCount = 0;
-        animationController.transform.position = _curVector3;
+        animationController.transform.position = _startPos;
         MoveToCenter();
     }
     void MoveToCenter()
     {
-        _hanldAble = true;
+        _animLocked = true;
         PlayAnim(-1);
         // A negative x half a screen plus half the character's width left of the origin, so with
         // From() the character slides in from off-screen to its current position.
-        float weight = - Screen.width / 2 - animationController.GetComponent<RectTransform>().sizeDelta.x / 2;
-        animationController.transform.DOMove(new Vector3(weight, animationController.transform.position.y, animationController.transform.position.z), 1).From().SetEase(Ease.OutQuad).OnComplete(MoveEnd);
+        float startX = - Screen.width / 2 - animationController.GetComponent<RectTransform>().sizeDelta.x / 2;
+        animationController.transform.DOMove(new Vector3(startX, animationController.transform.position.y, animationController.transform.position.z), 1).From().SetEase(Ease.OutQuad).OnComplete(MoveEnd);
     }
     void MoveEnd()
     {
-        _hanldAble = false;
+        _animLocked = false;
         PlayAnimaEnd();
     }
     public void Show()
@@ -169,7 +169,7 @@ public class PlayType3 : MonoBehaviour
     }
     private void ClickGO()
     {
-        if (_hanldAble)
+        if (_animLocked)
         {
             return;
         }
@@ -198,7 +198,7 @@ public class PlayType3 : MonoBehaviour
     }
     public void LongPress()
     {
-        if (_hanldAble)
+        if (_animLocked)
         {
             return;
         }
@@ -274,13 +274,13 @@ public class PlayType3 : MonoBehaviour
     // 字母都放完之后 玩家离开画面
     private void MoveOut()
     {
-        _hanldAble = true;
+        _animLocked = true;
         GoBtn.gameObject.SetActive(false);
         PlayAnim(-1);
         // The target x is half a screen plus the full width plus 200 more, which puts the
         // character fully off the right edge.
-        float weight = Screen.width / 2 + animationController.GetComponent<RectTransform>().sizeDelta.x;
-        animationController.transform.DOMove(new Vector3(weight + 200, animationController.transform.position.y, animationController.transform.position.z), 1).SetEase(Ease.OutQuad).OnComplete(MoveOutEnd);
+        float exitX = Screen.width / 2 + animationController.GetComponent<RectTransform>().sizeDelta.x;
+        animationController.transform.DOMove(new Vector3(exitX + 200, animationController.transform.position.y, animationController.transform.position.z), 1).SetEase(Ease.OutQuad).OnComplete(MoveOutEnd);
     }
 
     private void MoveOutEnd()

@@ -112,25 +112,25 @@ public class PracticeTypeBase : MonoBehaviour
 
         if (ProxyPlayer.Instance.GetUnLockLetterDatas().Count > 0)
         {
-            List<LetterData> tempDates = new List<LetterData>(ProxyPlayer.Instance.GetUnLockLetterDatas().ToArray());
-            for (int i = 0; i < tempDates.Count; i++)
+            List<LetterData> otherLetters = new List<LetterData>(ProxyPlayer.Instance.GetUnLockLetterDatas().ToArray());
+            for (int i = 0; i < otherLetters.Count; i++)
             {
-                if (tempDates[i].Letter == GameManager.Instance.CurLetter)
+                if (otherLetters[i].Letter == GameManager.Instance.CurLetter)
                 {
-                    tempDates.RemoveAt(i);
+                    otherLetters.RemoveAt(i);
                     break;
                 }
             }
 
-            if (tempDates.Count == 0)
+            if (otherLetters.Count == 0)
             {
                 GetLockLetterSprite();
                 return;
             }
 
-            int rnd = UnityEngine.Random.Range(0, tempDates.Count);
+            int rnd = UnityEngine.Random.Range(0, otherLetters.Count);
 
-            LetterResourceCatch.Instance.GetLetterResource(tempDates[rnd].Letter, LoadLetterDone);
+            LetterResourceCatch.Instance.GetLetterResource(otherLetters[rnd].Letter, LoadLetterDone);
         }
         else
         {
@@ -140,16 +140,16 @@ public class PracticeTypeBase : MonoBehaviour
 
     private void GetLockLetterSprite()
     {
-        LetterData tempData = ProxyPlayer.Instance.GetChapterFirstNoLearnLetter(GameManager.Instance.CurChapter);
-        if (GameManager.Instance.CurLetter == tempData.Letter)
+        LetterData firstNoLearnLetter = ProxyPlayer.Instance.GetChapterFirstNoLearnLetter(GameManager.Instance.CurChapter);
+        if (GameManager.Instance.CurLetter == firstNoLearnLetter.Letter)
         {
-            List<LetterData> tempDates = ProxyPlayer.Instance.GetLetterChapterList(GameManager.Instance.CurChapter);
+            List<LetterData> chapterLetters = ProxyPlayer.Instance.GetLetterChapterList(GameManager.Instance.CurChapter);
 
-            LetterResourceCatch.Instance.GetLetterResource(tempDates[1].Letter, LoadLetterDone);
+            LetterResourceCatch.Instance.GetLetterResource(chapterLetters[1].Letter, LoadLetterDone);
         }
         else
         {
-            LetterResourceCatch.Instance.GetLetterResource(tempData.Letter, LoadLetterDone);
+            LetterResourceCatch.Instance.GetLetterResource(firstNoLearnLetter.Letter, LoadLetterDone);
         }
     }
 

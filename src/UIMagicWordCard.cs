@@ -29,7 +29,7 @@ public class UIMagicWordCard : UIBase
     private AudioClip _lockClip;
     [SerializeField]
     private AudioClip _audioNode;
-    private int _needLoadRecource;
+    private int _needLoadResource;
     [SerializeField]
     private List<MagicWordCardItem> _wordCards = new List<MagicWordCardItem>();
 
@@ -37,7 +37,7 @@ public class UIMagicWordCard : UIBase
     private List<Transform> _groupTransforms = new List<Transform>();
     private int _groupIndex;
     private Vector3 _dirX;
-    private float _moveSpeed = 0.5f;
+    private float _moveDuration = 0.5f;
     public override void OnCreate()
     {
         base.OnCreate();
@@ -50,7 +50,7 @@ public class UIMagicWordCard : UIBase
 
         BroadcastManager.AddListener(MagicWordMgs.OnItemMoveDone, HideMask);
 
-        BroadcastManager.AddListener(MagicWordMgs.LoadFish, LoadAsset);
+        BroadcastManager.AddListener(MagicWordMgs.LoadFinish, LoadAsset);
 
     }
 
@@ -67,7 +67,7 @@ public class UIMagicWordCard : UIBase
         _lockClip.UnloadAudioData();
 
         BroadcastManager.RemoveListener(MagicWordMgs.OnItemMoveDone, HideMask);
-        BroadcastManager.RemoveListener(MagicWordMgs.LoadFish, LoadAsset);
+        BroadcastManager.RemoveListener(MagicWordMgs.LoadFinish, LoadAsset);
     }
 
 
@@ -78,9 +78,9 @@ public class UIMagicWordCard : UIBase
      
         _groupIndex = 0;
         _txtProgress.text = "1";
-        // Expects one LoadFish message per letter. This only reaches zero if exactly one card
+        // Expects one LoadFinish message per letter. This only reaches zero if exactly one card
         // exists per ELETTER value; otherwise the waiting screen never closes.
-        _needLoadRecource = Enum.GetNames(typeof(ELETTER)).Length;
+        _needLoadResource = Enum.GetNames(typeof(ELETTER)).Length;
        
         UIManager.Instance.OpenUI(EUITYPE.Waiting);
         
@@ -112,9 +112,9 @@ public class UIMagicWordCard : UIBase
 
     private void LoadAsset()
     {
-        _needLoadRecource--;
+        _needLoadResource--;
 
-        if (_needLoadRecource == 0)
+        if (_needLoadResource == 0)
         {
             for (int i = 0; i < _wordCards.Count; i++)
             {
@@ -154,7 +154,7 @@ public class UIMagicWordCard : UIBase
     {
         // Zero duration makes the page moves immediate. Pages hold eight letters, so index 10
         // steps forward once, to page 2. Indices outside 0 to 25 stay on the first page.
-        _moveSpeed = 0;
+        _moveDuration = 0;
         if (0 <= index && index <= 7)
         {
          
@@ -178,7 +178,7 @@ public class UIMagicWordCard : UIBase
         }
 
         // Restores the normal animated speed for the buttons.
-        _moveSpeed = 0.5f;
+        _moveDuration = 0.5f;
 
     }
 
@@ -188,8 +188,7 @@ public class UIMagicWordCard : UIBase
     /// <param name="letter"></param>
     public void ToLetterPage(ELETTER letter)
     {
-        int _indexType = (int)letter;
-        ToLetterPage(_indexType);
+        ToLetterPage((int)letter);
     }
 
     /// <summary>
@@ -258,9 +257,9 @@ public class UIMagicWordCard : UIBase
 
         _groupTransforms[nextindex].localPosition = _groupTransforms[index].localPosition + _dirX;
 
-        _groupTransforms[lastIndex].DOLocalMove(_centerPos.localPosition - _dirX, _moveSpeed).SetEase(Ease.Linear);
+        _groupTransforms[lastIndex].DOLocalMove(_centerPos.localPosition - _dirX, _moveDuration).SetEase(Ease.Linear);
         // Only the centre page's tween clears the mask, which blocks clicks while pages move.
-        _groupTransforms[index].DOLocalMove(_centerPos.localPosition, _moveSpeed).SetEase(Ease.Linear).OnComplete(HideMask);
-        _groupTransforms[nextindex].DOLocalMove(_centerPos.localPosition + _dirX, _moveSpeed).SetEase(Ease.Linear);
+        _groupTransforms[index].DOLocalMove(_centerPos.localPosition, _moveDuration).SetEase(Ease.Linear).OnComplete(HideMask);
+        _groupTransforms[nextindex].DOLocalMove(_centerPos.localPosition + _dirX, _moveDuration).SetEase(Ease.Linear);
     }
 }

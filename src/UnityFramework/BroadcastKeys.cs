@@ -90,7 +90,7 @@ public static class MainMenuMsg
 
 public static class MagicWordMgs
 {
-    public const ushort LoadFish = 1800;
+    public const ushort LoadFinish = 1800;
     public const ushort OnItemMoveDone = 1801;
 }
 
