@@ -225,11 +225,11 @@ public class BabyDataPanel : SettingChildPanelBase {
     }
 
     //设置日期
-    private void SetDate(string x, string y, string z) {
+    private void SetDate(string year, string month, string day) {
         // Parts are joined without zero padding, e.g. 2019, 3, 7 gives "2019-3-7", which matches
         // the unpadded list entries DatePanel looks up when it reopens.
-        _inputDate.text = x + "-" + y + "-" + z;
-        _babyDataList[1] = x + "-" + y + "-" + z;
+        _inputDate.text = year + "-" + month + "-" + day;
+        _babyDataList[1] = year + "-" + month + "-" + day;
     }
 
     private void OnToggleBoyClick(bool isOn) {

@@ -123,8 +123,8 @@ public class DatePanel : MonoBehaviour {
             }
             int dayIndex = _dayList.IndexOf(dates[2]);
             if(dayIndex >= 0) {
-                float mdayPos = (dayIndex - 1) * _offset;
-                _scrollDay.TargetPosition = mdayPos;
+                float dayPos = (dayIndex - 1) * _offset;
+                _scrollDay.TargetPosition = dayPos;
                 _scrollDay.IndexCenter = dayIndex;
             }
         }
@@ -203,12 +203,12 @@ public class DatePanel : MonoBehaviour {
     }
 
     //创建item
-    private void CreateItem(RectTransform parent, List<string> datas, string type) {
+    private void CreateItem(RectTransform parent, List<string> datas, string suffix) {
         for(int i = 0; i < datas.Count; i++) {
             GameObject item = Instantiate(_textPatten, parent);
-            item.name = datas[i].ToString();
+            item.name = datas[i];
             if(!string.IsNullOrEmpty(datas[i])) {
-                item.GetComponent<Text>().text = datas[i].ToString() + type;
+                item.GetComponent<Text>().text = datas[i] + suffix;
             }
         }
     }

@@ -35,7 +35,7 @@ public class FeedBackPanel : SettingChildPanelBase
     private string _warnLimit = "请输入3-100字";
     private string _successSubmit = "提交成功";
     private string _failedSubmit = "网络不佳，提交失败";
-    private bool _mailSent = false;
+    private bool _isSending = false;
 
     public override void Open()
     {
@@ -80,7 +80,7 @@ public class FeedBackPanel : SettingChildPanelBase
     {
         _message.text = string.Empty;
         _address.text = string.Empty;
-        _mailSent = false;
+        _isSending = false;
         _goToast.SetActive(false);
     }
 
@@ -139,21 +139,21 @@ public class FeedBackPanel : SettingChildPanelBase
         // the client.
         if (_goToast.activeSelf)
         {
-            if (_mailSent)
+            if (_isSending)
                 _mailClient.SendAsyncCancel();
             StopCoroutine("WaitToTimeout");
             _goToast.SetActive(false);
-            _mailSent = false;
+            _isSending = false;
         }
     }
 
     private void SendMail()
     {
-        // _mailSent guards against a second send while one is pending, so repeated taps on submit
+        // _isSending guards against a second send while one is pending, so repeated taps on submit
         // start only one SMTP request.
-        if (!_mailSent)
+        if (!_isSending)
         {
-            _mailSent = true;
+            _isSending = true;
             string strBody = "\r猫小帅ABC\n\n\r联系方式：" + _address.text + "\n\r反馈：" + _message.text +
                             "\n\r手机标识：" + DeviceManager.Instance.CurrentDevice.Model +
                             "\n\r操作系统：" + DeviceManager.Instance.CurrentDevice.OSVersion +
@@ -200,7 +200,7 @@ public class FeedBackPanel : SettingChildPanelBase
     /// </summary>
     private void SendCompletedCallback(object sender, AsyncCompletedEventArgs e)
     {
-        if (_mailSent)
+        if (_isSending)
         {
             if (!e.Cancelled && e.Error == null)
             {
@@ -215,7 +215,7 @@ public class FeedBackPanel : SettingChildPanelBase
         }
 
         StopCoroutine("WaitToTimeout");
-        _mailSent = false;
+        _isSending = false;
     }
 
     private IEnumerator WaitToTimeout(float time)
@@ -224,7 +224,7 @@ public class FeedBackPanel : SettingChildPanelBase
         if (_goToast.activeSelf)
         {
             _goToast.SetActive(false);
-            _mailSent = false;
+            _isSending = false;
             ShowTips(_failedSubmit);
         }
     }
@@ -250,8 +250,7 @@ public class FeedBackPanel : SettingChildPanelBase
     {
         // \p{Cs} matches UTF-16 surrogate code units, so every character outside the Basic
         // Multilingual Plane, emoji included, is removed.
-        string strNoEmoj = Regex.Replace(str, @"\p{Cs}", string.Empty);
-        return strNoEmoj;
+        return Regex.Replace(str, @"\p{Cs}", string.Empty);
     }
 
     private string GetAppVersion()

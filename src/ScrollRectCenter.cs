@@ -18,7 +18,7 @@ public class ScrollRectCenter : ScrollRect {
         if(!content) {
             return;
         }
-        if(!scrollRectCenterProxy.IsDarg) { 
+        if(!scrollRectCenterProxy.IsDrag) { 
             Vector3 targetPos = new Vector3(content.localPosition.x, scrollRectCenterProxy.TargetPosition, content.localPosition.z);
             // Only y is driven; x and z keep their current values, and SmoothDamp with 0.1 s
             // settles the wheel in a few frames.

@@ -24,7 +24,7 @@ public class ScrollRectCenterProxy : MonoBehaviour, IEndDragHandler, IDragHandle
         }
     }
 
-    public bool IsDarg {
+    public bool IsDrag {
         get {
             return _isDrag;
         }

@@ -92,7 +92,7 @@ public class ShapeXToData : DataBasicXml
         return true;
     }
 
-    public void SetList(List<int> LastID)
+    public void SetLastID(List<int> LastID)
     {
         // Stores the caller's list itself, so later changes to it show through LastID.
         _LastID=LastID;

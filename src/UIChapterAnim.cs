@@ -25,19 +25,19 @@ public class UIChapterAnim : MonoBehaviour
             case 0:
                 // Each case checks a range of letter indices, both ends included: 0 to 7 checks
                 // letters 0 through 7.
-                if(IsLock(0, 7))
+                if(IsUnLock(0, 7))
                     _chapter1Anim.enabled = true;
                 break;
             case 1:
-                if(IsLock(8, 14))
+                if(IsUnLock(8, 14))
                     PlayChapter2Anim();
                 break;
             case 2:
-                if(IsLock(15, 21))
+                if(IsUnLock(15, 21))
                     _chapter3Anim.enabled = true;
                 break;
             case 3:
-                if(IsLock(22, 25))
+                if(IsUnLock(22, 25))
                     _chapter4Anim.enabled = true;
                 break;
         }
@@ -73,11 +73,11 @@ public class UIChapterAnim : MonoBehaviour
     /// <param name="start"></param>
     /// <param name="end"></param>
     /// <returns></returns>
-    private bool IsLock(int start,int end)
+    private bool IsUnLock(int start,int end)
     {
         for(int i = start;i <= end; i++)
         {
-            bool isUnLock = ProxyPlayer.Instance.IsUnLockLetter((ELETTER)((ushort)i));
+            bool isUnLock = ProxyPlayer.Instance.IsUnLockLetter((ELETTER)i);
             if (!isUnLock)
             {
                 return false;

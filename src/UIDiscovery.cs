@@ -164,8 +164,8 @@ public class UIDiscovery : UIBase
 
         _addNewAble = true;
         // One ad is chosen at random on each refresh.
-        int value = UnityEngine.Random.Range(0, ProxyNetData.Instance.DiscoveryAd.Count);
-        adItem.Init(ProxyNetData.Instance.DiscoveryAd[value], OnCellClick);
+        int adIndex = UnityEngine.Random.Range(0, ProxyNetData.Instance.DiscoveryAd.Count);
+        adItem.Init(ProxyNetData.Instance.DiscoveryAd[adIndex], OnCellClick);
 
         // Assumes DiscoveryNew and DiscoveryHot hold at least as many entries as there are fixed
         // cells.
@@ -197,8 +197,7 @@ public class UIDiscovery : UIBase
         scrollEvent.AddToTheEnd(false);
         if (ProxyNetData.Instance.DiscoveryValue.Count > 0)
         {
-            var source = ProxyNetData.Instance.DiscoveryValue[curIndex];
-            AddTableCells(source);
+            AddTableCells(ProxyNetData.Instance.DiscoveryValue[curIndex]);
         }
     }
 
@@ -261,8 +260,7 @@ public class UIDiscovery : UIBase
         BroadcastManager.RemoveListener(BroadcastName.DISCOVERY_RESPONSE, OnRequestPageData);
         if (ProxyNetData.Instance.DiscoveryValue.ContainsKey(curIndex))
         {
-            var value = ProxyNetData.Instance.DiscoveryValue[curIndex];
-            AddTableCells(value);
+            AddTableCells(ProxyNetData.Instance.DiscoveryValue[curIndex]);
             return;
         }
         // A missing page means the end: the index is restored and further loading is disabled.

@@ -25,7 +25,7 @@ public class UIDownloadApk : UIBase
 
     HttpHandle _downloadHandle = null;
     bool _isDownloading = false;
-    bool _loadDoneKey = false;
+    bool _loadDone = false;
 
     private static EAPKUPDATESTATE _askState = EAPKUPDATESTATE.none;
 
@@ -138,7 +138,7 @@ public class UIDownloadApk : UIBase
         if (true == FileTool.ExistsFile(apkPath))
         {
             // 已下载完成，询问安装
-            _loadDoneKey = true;
+            _loadDone = true;
         }
         else
         {
@@ -147,7 +147,7 @@ public class UIDownloadApk : UIBase
                 _downloadHandle.Finish();
                 _downloadHandle = null;
             }
-            _loadDoneKey = false;
+            _loadDone = false;
             _isDownloading = true;
             _downloadHandle = NetworkManager.Instance.HttpLoadFileAction(ver.URL, Define_Path.ApkPath, ver.Version,
                 true, DownloadFinish);
@@ -190,9 +190,9 @@ public class UIDownloadApk : UIBase
         UIManager.Instance.OpenUI(EUITYPE.TipWindow, SetMobileNetWindowData);
     }
 
-    private void SetMobileNetWindowData(UIBase uI)
+    private void SetMobileNetWindowData(UIBase ui)
     {
-        UITipWindow tipWindow = uI as UITipWindow;
+        UITipWindow tipWindow = ui as UITipWindow;
         tipWindow.SetData("流量提醒", "<color=#F17866FF>当前非wifi网络，下载安装包可能产生费用</color>\n建议连接wifi后下载",
             "继续下载", "取  消", OnMobileNetWindowOkClick, OnMobileNetWindowCancelClick, true,true);
     }
@@ -226,9 +226,9 @@ public class UIDownloadApk : UIBase
         UIManager.Instance.OpenUI(EUITYPE.TipWindow, SetNoneNetworkWindowData);
     }
 
-    private void SetNoneNetworkWindowData(UIBase uI)
+    private void SetNoneNetworkWindowData(UIBase ui)
     {
-        UITipWindow tipWindow = uI as UITipWindow;
+        UITipWindow tipWindow = ui as UITipWindow;
         tipWindow.SetData("更新不成功，请检查网络是否正常哦~", string.Empty,
             "好的", string.Empty, OnNoneNetworkWindowOkClick, null,false);
     }
@@ -247,17 +247,17 @@ public class UIDownloadApk : UIBase
         }
     }
 
-    private void DownloadFinish(HttpHandle handele)
+    private void DownloadFinish(HttpHandle handle)
     {
         _isDownloading = false;
-        if (null != handele && handele.State == EHTTPHANDLESTATE.SUCCESS && handele.ReadLength >= handele.TotalLength)
+        if (null != handle && handle.State == EHTTPHANDLESTATE.SUCCESS && handle.ReadLength >= handle.TotalLength)
         {
-            FileInfo file = new FileInfo(FileTool.GetFullPath(Define_Path.ApkPath, handele.FileName));
+            FileInfo file = new FileInfo(FileTool.GetFullPath(Define_Path.ApkPath, handle.FileName));
             if (file.Exists)
             {
-                file.MoveTo(FileTool.GetFullPath(Define_Path.ApkPath, handele.FileName + ".apk"));
+                file.MoveTo(FileTool.GetFullPath(Define_Path.ApkPath, handle.FileName + ".apk"));
             }
-            _loadDoneKey = true;
+            _loadDone = true;
         }
         else
         {
@@ -267,9 +267,9 @@ public class UIDownloadApk : UIBase
 
     private void CheckLoadDone()
     {
-        if (_loadDoneKey == true)
+        if (_loadDone == true)
         {
-            _loadDoneKey = false;
+            _loadDone = false;
             VerUpInfo ver = ProxyNetData.Instance.verUpInfo;
             string apkPath = FileTool.GetFullPath(Define_Path.ApkPath, ver.Version + ".apk");
             InstallApk(apkPath);
@@ -354,14 +354,14 @@ public class UIDownloadApk : UIBase
                 string[] oldNames = oldName.Split('.');
                 string[] newNames = version.Split('.');
 
-                bool deleteKey = true;
+                bool needDelete = true;
                 for (int j = 0; j < oldNames.Length; j++)
                 {
                     if (newNames.Length > j)
                     {
                         if (int.Parse(oldNames[j]) > int.Parse(newNames[j]))
                         {
-                            deleteKey = false;
+                            needDelete = false;
                             break;
                         }
                         else if (int.Parse(oldNames[j]) < int.Parse(newNames[j]))
@@ -371,10 +371,10 @@ public class UIDownloadApk : UIBase
                     }
                     else
                     {
-                        deleteKey = false;
+                        needDelete = false;
                     }
                 }
-                if (deleteKey == true)
+                if (needDelete == true)
                 {
                     fileInfos[i].Delete();
                 }
@@ -431,12 +431,12 @@ public class UIDownloadApk : UIBase
     static int TodayShowedTimes(int addTimes = 0)
     {
         int times = 0;
-        string __showTimeKey = _showDownLoadTimesKey + System.DateTime.Now.ToShortDateString();
-        if (PlayerPrefs.HasKey(__showTimeKey))
+        string todayKey = _showDownLoadTimesKey + System.DateTime.Now.ToShortDateString();
+        if (PlayerPrefs.HasKey(todayKey))
         {
-            times = PlayerPrefs.GetInt(__showTimeKey);
+            times = PlayerPrefs.GetInt(todayKey);
         }
-        PlayerPrefs.SetInt(__showTimeKey, times + addTimes);
+        PlayerPrefs.SetInt(todayKey, times + addTimes);
         PlayerPrefs.Save();
         return times;
     }

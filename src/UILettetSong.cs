@@ -81,8 +81,7 @@ public class UILettetSong : UIBase
         //加载资源
         LoadAsset();
         //友盟统计
-        UmengHandle umeng = UmengHandle.Instance;
-        umeng.StartLevel(UmengLevel.LetterSong);
+        UmengHandle.Instance.StartLevel(UmengLevel.LetterSong);
     }
 
 
@@ -94,8 +93,7 @@ public class UILettetSong : UIBase
         AudioManager.Instance.StopSound(_audioNode);
         AudioManager.Instance.PlayMusic();
         //友盟统计
-        UmengHandle umeng = UmengHandle.Instance;
-        umeng.FinishLevel(UmengLevel.LetterSong);
+        UmengHandle.Instance.FinishLevel(UmengLevel.LetterSong);
     }
 
     public override void OnResume()
@@ -227,8 +225,7 @@ public class UILettetSong : UIBase
         // white only after playback has begun.
         yield return new WaitUntil(() =>
         {
-            bool _canStart = true;
-            return _videoPlayer.isPlaying == _canStart;
+            return _videoPlayer.isPlaying;
         });
         yield return new WaitForSeconds(0.5f);
         _imgVideo.color = Color.white;
@@ -260,7 +257,7 @@ public class UILettetSong : UIBase
         for (int i = 0; i < Input.touchCount; i++)
         {
             RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, Input.GetTouch(i).position, UIManager.Instance.UICamera(), out _effectPos);
-            GameObject _tempEffect = Instantiate(_goEffect, transform) as GameObject;
+            GameObject _tempEffect = Instantiate(_goEffect, transform);
             _tempEffect.transform.localPosition = new Vector3(_effectPos.x, _effectPos.y, -100);
             Destroy(_tempEffect, 1);
         }

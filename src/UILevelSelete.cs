@@ -53,7 +53,7 @@ public class UILevelSelete : UIBase
 
 
     private bool isFirstIn = true;
-    private string ISFRISTIN = "SummaryPage";
+    private string _firstInKey = "SummaryPage";
 
 
     public override void OnCreate()
@@ -134,13 +134,13 @@ public class UILevelSelete : UIBase
     {
         ChangeBgSize();
 
-        if (!PlayerPrefs.HasKey(ISFRISTIN))
+        if (!PlayerPrefs.HasKey(_firstInKey))
         {
-            PlayerPrefs.SetInt(ISFRISTIN, 1);
+            PlayerPrefs.SetInt(_firstInKey, 1);
         }
 
         //1为未看 0为看过
-        isFirstIn = PlayerPrefs.GetInt(ISFRISTIN) == 1;
+        isFirstIn = PlayerPrefs.GetInt(_firstInKey) == 1;
 
         if (isFirstIn)
         {
@@ -190,7 +190,7 @@ public class UILevelSelete : UIBase
         }
         yield return new WaitForSeconds(1.0f);
 
-        PlayerPrefs.SetInt(ISFRISTIN, 0);
+        PlayerPrefs.SetInt(_firstInKey, 0);
 
         isFirstIn = false;
 
@@ -267,14 +267,14 @@ public class UILevelSelete : UIBase
     {
         // Besides centring the target, this places the chapter two steps ahead one slot beyond the
         // right neighbour, so that all four sit off the centre.
-        int nextindex = index + 2;
+        int afterNextIndex = index + 2;
 
-        if (nextindex >= Chapters.Length)
+        if (afterNextIndex >= Chapters.Length)
         {
-            nextindex = nextindex - Chapters.Length;
+            afterNextIndex = afterNextIndex - Chapters.Length;
         }
 
-        Chapters[nextindex].localPosition = _centerPos.localPosition + _dirX * 2;
+        Chapters[afterNextIndex].localPosition = _centerPos.localPosition + _dirX * 2;
 
         Chapters[index].localPosition = _centerPos.localPosition;
 

@@ -169,10 +169,10 @@ public class UIMainMenu : UIBase {
                     EUITYPE.MoreApp,
                     (uibase) =>
                     {
-                        UIMoreApp uIMoreApp = (uibase as UIMoreApp);
+                        UIMoreApp moreApp = uibase as UIMoreApp;
                         // UIMoreApp uses ClosePos when it closes, so the panel shrinks back toward
                         // this button.
-                        uIMoreApp.ClosePos = AppRecommendBtn.image.rectTransform.position;
+                        moreApp.ClosePos = AppRecommendBtn.image.rectTransform.position;
                     }
             );
         }
@@ -253,14 +253,14 @@ public class UIMainMenu : UIBase {
     }
 
     /// <summary>
-    /// boo is true when the parent passed the lock, and then settings open. When it is false the
+    /// passed is true when the parent passed the lock, and then settings open. When it is false the
     /// lock was dismissed and input is enabled again.
     /// </summary>
-    private void ParentLockResult(bool boo)
+    private void ParentLockResult(bool passed)
     {
         UIManager.Instance.CloseUI(EUITYPE.ParentLock);
 
-        if (!boo)
+        if (!passed)
         {
             _handelAble = true;
             UmengHandle.Instance.Event(UmengEvent.verify_close);
@@ -274,8 +274,8 @@ public class UIMainMenu : UIBase {
 
     private void OnQuitTipWindowShow(UIBase uibase)
     {
-        UITipWindow uITip = (uibase as UITipWindow);
-        uITip.SetData("确定退出程序吗?", string.Empty, "确  定", "取  消", OKCallback, CancelCallback);
+        UITipWindow tipWindow = uibase as UITipWindow;
+        tipWindow.SetData("确定退出程序吗?", string.Empty, "确  定", "取  消", OKCallback, CancelCallback);
     }
 
     private void OKCallback()

@@ -172,11 +172,11 @@ public class UIMoreApp : UIBase
     [SerializeField]
     private Transform Content2 = null;
 
-    private int AppCout = 0;
+    private int AppCount = 0;
     /// <summary>
-    /// AppMaxCout caps the larger layout at 8 cells. TitleLen cuts the subtitle to 20 characters.
+    /// AppMaxCount caps the larger layout at 8 cells. TitleLen cuts the subtitle to 20 characters.
     /// </summary>
-    private int AppMaxCout = 8;
+    private int AppMaxCount = 8;
     private int TitleLen = 20;
 
     private const string _moreAppShowTimesKey = "moreAppShowTimesKey";
@@ -298,11 +298,11 @@ public class UIMoreApp : UIBase
             Title.text = ProxyNetData.Instance.appRecommend.subTitle;
         }
 
-        AppCout = ProxyNetData.Instance.appRecommend.apps.Count;
+        AppCount = ProxyNetData.Instance.appRecommend.apps.Count;
 
         // Up to 4 apps use the first layout and lower frame. 5 or more use the second layout,
-        // which is capped at AppMaxCout.
-        if (AppCout <= 4)
+        // which is capped at AppMaxCount.
+        if (AppCount <= 4)
         {
             ShowType1();
         }
@@ -320,8 +320,8 @@ public class UIMoreApp : UIBase
 
         for (int i = 0; i < ProxyNetData.Instance.appRecommend.apps.Count; i++)
         {
-            // AppCout equals the list count, so this check passes for every index.
-            if (i < AppCout)
+            // AppCount equals the list count, so this check passes for every index.
+            if (i < AppCount)
             {
                 GameObject app = Instantiate(AppTemp1.gameObject, Content1);
                 app.GetComponent<UIAppIconObj>().Init(ProxyNetData.Instance.appRecommend.apps[i], OnCellClick);
@@ -337,7 +337,7 @@ public class UIMoreApp : UIBase
 
         for (int i = 0; i < ProxyNetData.Instance.appRecommend.apps.Count; i++)
         {
-            if (i < AppMaxCout)
+            if (i < AppMaxCount)
             {
                 GameObject app = Instantiate(AppTemp2.gameObject, Content2);
                 app.GetComponent<UIAppIconObj>().Init(ProxyNetData.Instance.appRecommend.apps[i], OnCellClick);

@@ -24,7 +24,7 @@ public class UIParentLock : UIBase
     private List<Shapedata> _shapedata;
     private int _right = 0;
 
-    private Callback _submiCallback;
+    private Callback _submitCallback;
     private Callback _cancelCallback;
     private ShapeXToData _shapextodata;
     private bool _isRefresh = false;
@@ -84,7 +84,7 @@ public class UIParentLock : UIBase
     private void PlayAudio()
     {
         // With a submit callback the clip plays as a question; otherwise it does not.
-        bool isQuestion = _submiCallback == null ? false : true;
+        bool isQuestion = _submitCallback == null ? false : true;
         AudioManager.Instance.PlaySound(_audioClip, isQuestion, 1);
     }
 
@@ -96,12 +96,12 @@ public class UIParentLock : UIBase
         List<int> _listShape = new List<int>();
         // Shapes from the previous round are taken out of the pool before drawing, so a refresh
         // never repeats a shape just shown, and put back afterwards.
-        List<int> _ones = _shapextodata.LastID;
-        if (_ones != null)
+        List<int> _lastIds = _shapextodata.LastID;
+        if (_lastIds != null)
         {
-            for (int i = 0; i < _ones.Count; i++)
+            for (int i = 0; i < _lastIds.Count; i++)
             {
-                _shapeList.Remove(_ones[i]);
+                _shapeList.Remove(_lastIds[i]);
             }
         }
         // Draws one distinct shape per image without replacement; the pool needs at least as many
@@ -112,7 +112,7 @@ public class UIParentLock : UIBase
             _listShape.Add(_shapeList[randomData]);
             _shapeList.Remove(_shapeList[randomData]);
         }
-        _shapextodata.SetList(_listShape);
+        _shapextodata.SetLastID(_listShape);
         LoadImage(_listShape);
         int _randomRight = Random.Range(0, _listShape.Count);
         // Shape ids are 1-based and index into _shapedata, so id 3 is _shapedata[2]; this relies
@@ -121,32 +121,32 @@ public class UIParentLock : UIBase
         SetQusText(_listShape, _randomRight);
         // Returns the drawn shapes to the pool so it stays complete for the next refresh.
         _shapeList.AddRange(_listShape);
-        if (_ones != null)
+        if (_lastIds != null)
         {
-            for (int i = 0; i < _ones.Count; i++)
+            for (int i = 0; i < _lastIds.Count; i++)
             {
-                _shapeList.Add(_ones[i]);
+                _shapeList.Add(_lastIds[i]);
             }
         }
     }
 
-    public void SetDate(Callback submitCallback = null, Callback cancelCallback = null)
+    public void SetData(Callback submitCallback = null, Callback cancelCallback = null)
     {
-        _submiCallback = submitCallback;
+        _submitCallback = submitCallback;
         _cancelCallback = cancelCallback;
     }
 
     public void OnClick(GameObject ob)
     {
-        int _nowright;
+        int _clickedId;
         // Image objects are renamed to their shape id in LoadImage; an unparsable name gives 0,
         // which never matches because ids start at 1.
-        int.TryParse(ob.name, out _nowright);
-        if ((_nowright - 1) == _right)
+        int.TryParse(ob.name, out _clickedId);
+        if ((_clickedId - 1) == _right)
         {
             UmengHandle.Instance.Event(UmengEvent.verify_true);
-            if(_submiCallback != null)
-                _submiCallback();
+            if(_submitCallback != null)
+                _submitCallback();
             else
                 BroadcastManager.Broadcast<bool>((ushort)(EventType.Verify_Panel), true);
             

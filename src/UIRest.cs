@@ -143,7 +143,7 @@ public class UIRest : UIBase, IPointerClickHandler
     
     private void OnParentLockPanelShow(UIBase uiBase) {
         var lockPanel = uiBase as UIParentLock;
-        lockPanel.SetDate(UnlockSuccess, UnlockFiled);
+        lockPanel.SetData(UnlockSuccess, UnlockFailed);
         // Stops the 3 s auto-hide so the lock button stays until the parent panel reports its
         // result.
         CancelInvoke(nameof(HideLockArea));
@@ -156,7 +156,7 @@ public class UIRest : UIBase, IPointerClickHandler
 		UmengHandle.Instance.Event(UmengEvent.resk_unlock);
     }
 
-    private void UnlockFiled() {
+    private void UnlockFailed() {
         UIManager.Instance.CloseUI(EUITYPE.ParentLock);
         HideLockArea();
     }

@@ -382,7 +382,7 @@ public class UIStepResult: UIBase
         if (_handelAble)
         {
             UIManager.Instance.CloseUI(this); 
-            BroadcastManager.Broadcast((ushort)EBROADCAST.NextStepStart, (LetterData)GameManager.Instance.CurLetterData);
+            BroadcastManager.Broadcast((ushort)EBROADCAST.NextStepStart, GameManager.Instance.CurLetterData);
             //友盟事件
             UmengHandle.Instance.Event(UmengEvent.game_again);
         }

@@ -40,7 +40,7 @@ public class UITipAd : UIBase
 
         if (ShouldShowCharacteristicTip())
         {
-            ShowShowCharacteristic();
+            ShowCharacteristic();
         }
         else
         {
@@ -103,7 +103,7 @@ public class UITipAd : UIBase
 
     #region ad info logic
 
-    private void ShowShowCharacteristic()
+    private void ShowCharacteristic()
     {
         CharacteristicRoot.SetActive(true);
 

@@ -82,10 +82,10 @@ public class UITipWindow : UIBase
     /// two when the text holds a line break. Callbacks are replaced on every call.
     /// </summary>
     public void SetData(string mainTips, string minorTips, string okName, string noName, Callback submitCallback = null,
-        Callback canceCallback = null, bool isTV = false,bool isCenter = false)
+        Callback cancelCallback = null, bool isTV = false,bool isCenter = false)
     {
         _submitCallback = submitCallback;
-        _cancelCallback = canceCallback;
+        _cancelCallback = cancelCallback;
 
         _mainTips.text = mainTips;
         // Turns literal backslash-r-backslash-n text from data into real line breaks. Only the
