@@ -31,11 +31,11 @@ static class Program
 		string line;
 		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
 		{
-			string[] a = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
-			if (a.Length == 0) continue;
+			string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) continue;
 			try
 			{
-				if (!Run(a)) break;
+				if (!Run(words)) break;
 			}
 			catch (Exception e)
 			{
@@ -44,29 +44,29 @@ static class Program
 		}
 	}
 
-	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+	static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
 	static GameObject Named(string name) => Host.FindActive(name) ?? throw new ArgumentException("no active object " + name);
 
-	static bool Run(string[] a)
+	static bool Run(string[] words)
 	{
-		if (Arguments.TryGetValue(a[0], out int needed) && a.Length <= needed)
+		if (Arguments.TryGetValue(words[0], out int needed) && words.Length <= needed)
 		{
 			Console.WriteLine(Usage);
 			return true;
 		}
-		switch (a[0])
+		switch (words[0])
 		{
-			case "wait": Host.Wait(F(a[1])); break;
-			case "click": Host.Click(Named(a[1])); break;
-			case "type": Host.Type(Named(a[1]), a.Length > 2 ? string.Join(" ", a.Skip(2)) : ""); break;
-			case "drag": Host.Drag(Named(a[1]), F(a[2]), F(a[3])); break;
-			case "tap": Host.Tap(F(a[1]), F(a[2])); break;
+			case "wait": Host.Wait(Number(words[1])); break;
+			case "click": Host.Click(Named(words[1])); break;
+			case "type": Host.Type(Named(words[1]), words.Length > 2 ? string.Join(" ", words.Skip(2)) : ""); break;
+			case "drag": Host.Drag(Named(words[1]), Number(words[2]), Number(words[3])); break;
+			case "tap": Host.Tap(Number(words[1]), Number(words[2])); break;
 			case "back": Host.Back(); break;
-			case "send": Host.Send(a[1], a[2], a.Length > 3 ? a[3] : null); break;
+			case "send": Host.Send(words[1], words[2], words.Length > 3 ? words[3] : null); break;
 			case "network":
-				Host.InternetReachability = a[1] == "none" ? NetworkReachability.NotReachable
-					: a[1] == "mobile" ? NetworkReachability.ReachableViaCarrierDataNetwork
+				Host.InternetReachability = words[1] == "none" ? NetworkReachability.NotReachable
+					: words[1] == "mobile" ? NetworkReachability.ReachableViaCarrierDataNetwork
 					: NetworkReachability.ReachableViaLocalAreaNetwork;
 				Host.Step();
 				break;

@@ -68,12 +68,12 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, JsonElement> values = new Dictionary<string, JsonElement>();
-        static string File { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
         internal static void Load()
         {
-            values = System.IO.File.Exists(File)
-                ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(System.IO.File.ReadAllText(File))
+            values = File.Exists(FilePath)
+                ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath))
                 : new Dictionary<string, JsonElement>();
         }
 
@@ -97,7 +97,7 @@ namespace UnityEngine
         public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
         public static void Save()
         {
-            System.IO.File.WriteAllText(File, JsonSerializer.Serialize(values));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
         }
     }
 
